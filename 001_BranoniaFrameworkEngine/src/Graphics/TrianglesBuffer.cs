@@ -1,0 +1,22 @@
+using Branonia.Framework.Mathematics;
+using Branonia.Framework.Rendering;
+
+namespace Branonia.Framework.Engine.Graphics
+{
+    public class TrianglesBuffer : GraphicsObject
+    {
+        /// <summary>
+        /// The texture argument is not stored, and the buffer is created with false where the other
+        /// draw objects pass true.
+        /// </summary>
+        public TrianglesBuffer(GraphicsManager graphicsManager, RenderVertex[] vertices, ushort[] indexes, Texture texture,
+                         float highlightLevel, Color color)
+        {
+            Effect = graphicsManager.Solid;
+            PrimitiveType = RenderPrimitiveType.TriangleList;
+            VertexBuffer = RenderingFacade.Instance.Factory.CreateVertexBuffer(graphicsManager.Driver, vertices, indexes, false);
+            HighlightLevel = highlightLevel;
+            Color = color;
+        }
+    }
+}

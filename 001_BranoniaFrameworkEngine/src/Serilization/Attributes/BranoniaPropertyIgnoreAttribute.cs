@@ -1,0 +1,17 @@
+using System;
+
+namespace Branonia.Framework.Engine.Serilization.Attributes
+{
+    /// <summary>
+    /// Add this attribute to properties that will not be serialized when saving the entity
+    /// </summary>
+    public class BranoniaPropertyIgnoreAttribute : Attribute
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public BranoniaPropertyIgnoreAttribute()
+        {
+        }
+    }
+}

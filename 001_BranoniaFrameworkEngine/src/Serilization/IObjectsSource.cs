@@ -1,0 +1,13 @@
+namespace Branonia.Framework.Engine.Serilization
+{
+    /// <summary>
+    /// Looks up already loaded objects by their string id.
+    /// </summary>
+    public interface IObjectsSource
+    {
+        /// <summary>
+        /// Returns null when the id is unknown.
+        /// </summary>
+        object GetValue(string id);
+    }
+}

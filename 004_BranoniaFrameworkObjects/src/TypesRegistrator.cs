@@ -1,0 +1,193 @@
+using Branonia.Framework.Engine.Serilization;
+
+using Branonia.Framework.Mathematics;
+using Branonia.Framework.Objects.Models;
+using Branonia.Framework.Objects.Models.Abstracts;
+using Branonia.Framework.Objects.Models.Components;
+using Branonia.Framework.Objects.Models.Components.Animations;
+using Branonia.Framework.Objects.Models.Entities;
+using Branonia.Framework.Objects.Models.Events;
+using Branonia.Framework.Objects.Models.Resources;
+using Branonia.Framework.Objects.Models.Scenes;
+using Branonia.Framework.Script;
+
+
+namespace Branonia.Framework.Objects
+{
+	/// <summary>
+	/// Registers, for the serializer's type factory, the name, the CLR type and a creation delegate
+	/// for every object type it may have to build.
+	/// </summary>
+	public class TypesRegistrator
+	{
+
+		/// <summary>
+		/// Must run before anything is deserialized. A type that is not listed here has no entry
+		/// for the factory to match.
+		/// </summary>
+		public static void Register()
+		{
+			// The first argument is the registered name, and it can differ from the C# type name.
+			// For example, "ScriptCommandList" maps to List<ScriptCommand> and "LayerList" maps to
+			// List<Layer>.
+			BranoniaSerializer.Instance.Factory.RegisterTypes(new Instantiator[]{
+				new Instantiator("BasicScene", typeof(BasicScene),
+					delegate{  return null;  }),
+				new Instantiator("VisualObject", typeof(VisualObject),
+					delegate{  return null;  }),
+				new Instantiator("BasicSceneObject", typeof(BasicSceneObject),
+					delegate{  return null;  }),
+				new Instantiator("ResourceContainer", typeof(ResourceContainer),
+					delegate{  return null;  }),
+				new Instantiator("DataPackage", typeof(DataPackage),
+					delegate{  return new DataPackage();  }),
+				new Instantiator("float", typeof(float),
+					delegate{  return 0.0f;  }),
+				new Instantiator("bool", typeof(bool),
+					delegate{  return false;  }),
+				new Instantiator("Event", typeof(Event),
+					delegate{  return new Event();  }),
+				new Instantiator("ScriptMachine", typeof(ScriptMachine),
+					delegate{  return new ScriptMachine();  }),
+				new Instantiator("ScriptCommands", typeof(ScriptCommands),
+					delegate{  return new ScriptCommands();  }),
+				new Instantiator("string", typeof(string),
+					delegate{  return "";  }),
+				new Instantiator("ScriptCommandList", typeof(System.Collections.Generic.List<ScriptCommand>),
+					delegate{  return new System.Collections.Generic.List<ScriptCommand>();  }),
+				new Instantiator("int", typeof(int),
+					delegate{  return 0;  }),
+				new Instantiator("ScriptCommandState", typeof(ScriptCommandState),
+					delegate{  return new ScriptCommandState();  }),
+				new Instantiator("object", typeof(object),
+					delegate{  return new object();  }),
+				new Instantiator("Layer", typeof(Layer),
+					delegate{  return new Layer();  }),
+				new Instantiator("LayerList", typeof(System.Collections.Generic.List<Layer>),
+					delegate{  return new System.Collections.Generic.List<Layer>();  }),
+				new Instantiator("VisualObjectList", typeof(System.Collections.Generic.List<VisualObject>),
+					delegate{  return new System.Collections.Generic.List<VisualObject>();  }),
+				new Instantiator("ObjectComponentList", typeof(System.Collections.Generic.List<ObjectComponent>),
+					delegate{  return new System.Collections.Generic.List<ObjectComponent>();  }),
+				new Instantiator("Camera", typeof(Camera),
+					delegate{  return new Camera();  }),
+				new Instantiator("ChildsVisibility", typeof(ChildsVisibility),
+					delegate{  return ChildsVisibility.All;  }),
+				new Instantiator("byte", typeof(byte),
+					delegate{  return (byte)0;  }),
+				new Instantiator("Color", typeof(Color),
+					delegate{  return new Color();  }),
+				new Instantiator("uint", typeof(uint),
+					delegate{  return (uint)0;  }),
+				new Instantiator("ObjectTransform", typeof(ObjectTransform),
+					delegate{  return new ObjectTransform();  }),
+				new Instantiator("Vector", typeof(Vector),
+					delegate{  return new Vector();  }),
+				new Instantiator("SplashSceneList", typeof(System.Collections.Generic.List<SplashScene>),
+					delegate{  return new System.Collections.Generic.List<SplashScene>();  }),
+				new Instantiator("GuiSceneList", typeof(System.Collections.Generic.List<GuiScene>),
+					delegate{  return new System.Collections.Generic.List<GuiScene>();  }),
+				new Instantiator("GameSceneList", typeof(System.Collections.Generic.List<GameScene>),
+					delegate{  return new System.Collections.Generic.List<GameScene>();  }),
+				new Instantiator("ResourceFolder", typeof(ResourceFolder),
+					delegate{  return new ResourceFolder();  }),
+				new Instantiator("ResourceList", typeof(System.Collections.Generic.List<Resource>),
+					delegate{  return new System.Collections.Generic.List<Resource>();  }),
+				new Instantiator("Variables", typeof(Variables),
+					delegate{  return new Variables();  }),
+				new Instantiator("VariableList", typeof(System.Collections.Generic.List<Variable>),
+					delegate{  return new System.Collections.Generic.List<Variable>();  }),
+				new Instantiator("GameScene", typeof(GameScene),
+					delegate{  return new GameScene();  }),
+				new Instantiator("GuiScene", typeof(GuiScene),
+					delegate{  return new GuiScene();  }),
+				new Instantiator("EventBus", typeof(EventBus),
+					delegate{  return new EventBus();  }),
+				new Instantiator("SplashScene", typeof(SplashScene),
+					delegate{  return new SplashScene();  }),
+				new Instantiator("SpriteItem", typeof(SpriteItem),
+					delegate{  return new SpriteItem();  }),
+				new Instantiator("ResourceImage", typeof(ResourceImage),
+					delegate{  return new ResourceImage();  }),
+				new Instantiator("EventMotion", typeof(EventMotion),
+					delegate{  return new EventMotion();  }),
+				new Instantiator("DragReceiver", typeof(System.Collections.Generic.List<DragReceiver>),
+					delegate{  return new System.Collections.Generic.List<DragReceiver>();  }),
+				new Instantiator("ResourceSoundEffect", typeof(ResourceSoundEffect),
+					delegate{  return new ResourceSoundEffect();  }),
+				new Instantiator("ResourceSoundTrack", typeof(ResourceSoundTrack),
+					delegate{  return new ResourceSoundTrack();  }),
+				new Instantiator("ResourceSkeletonAnimation", typeof(ResourceSkeletonAnimation),
+					delegate{  return new ResourceSkeletonAnimation();  }),
+				new Instantiator("ResourceFrameAnimation", typeof(ResourceFrameAnimation),
+					delegate{  return new ResourceFrameAnimation();  }),
+				new Instantiator("FrameAnimationFrameResourceArray", typeof(FrameAnimationFrameResource[]),
+					delegate{  return new FrameAnimationFrameResource[0];  }),
+				new Instantiator("FrameAnimationFrameResource", typeof(FrameAnimationFrameResource),
+					delegate{  return new FrameAnimationFrameResource();  }),
+				new Instantiator("ResourceBmFont", typeof(ResourceBmFont),
+					delegate{  return new ResourceBmFont();  }),
+				new Instantiator("Dictionary<ushort, ResourceBmFontGlyph>", typeof(System.Collections.Generic.Dictionary<ushort, ResourceBmFontGlyph>),
+					delegate{  return new System.Collections.Generic.Dictionary<ushort, ResourceBmFontGlyph>();  }),
+				new Instantiator("Dictionary<uint, int>", typeof(System.Collections.Generic.Dictionary<uint, int>),
+					delegate{  return new System.Collections.Generic.Dictionary<uint, int>();  }),
+				new Instantiator("ushort", typeof(ushort),
+					delegate{  return (ushort)0;  }),
+				new Instantiator("ResourceBmFontGlyph", typeof(ResourceBmFontGlyph),
+					delegate{  return new ResourceBmFontGlyph();  }),
+				new Instantiator("ScriptCommand", typeof(ScriptCommand),
+					delegate{  return new ScriptCommand();  }),
+				new Instantiator("TransformAnimation", typeof(TransformAnimation),
+					delegate{  return new TransformAnimation();  }),
+				new Instantiator("BasicAnimationFrame", typeof(BasicAnimationFrame),
+					delegate{  return new BasicAnimationFrame();  }),
+				new Instantiator("AnimationInterpolator", typeof(AnimationInterpolator),
+					delegate{  return new AnimationInterpolator();  }),
+				new Instantiator("EventAnimationFrame", typeof(EventAnimationFrame),
+					delegate{  return new EventAnimationFrame();  }),
+				new Instantiator("BasicAnimationFrameList", typeof(System.Collections.Generic.List<BasicAnimationFrame>),
+					delegate{  return new System.Collections.Generic.List<BasicAnimationFrame>();  }),
+				new Instantiator("TransformAnimationFrame", typeof(TransformAnimationFrame),
+					delegate{  return new TransformAnimationFrame();  }),
+				new Instantiator("SpriteImage", typeof(SpriteImage),
+					delegate{  return new SpriteImage();  }),
+				new Instantiator("TextItem", typeof(TextItem),
+					delegate{  return new TextItem();  }),
+				new Instantiator("BusEvent", typeof(BusEvent),
+					delegate{  return new BusEvent();  }),
+				new Instantiator("IfScriptCommand", typeof(IfScriptCommand),
+					delegate{  return new IfScriptCommand();  }),
+				new Instantiator("Dummy", typeof(Dummy),
+					delegate{  return new Dummy();  }),
+				new Instantiator("Skeleton", typeof(Skeleton),
+					delegate{  return new Skeleton();  }),
+				new Instantiator("SkeletonAnimation", typeof(SkeletonAnimation),
+					delegate{  return new SkeletonAnimation();  }),
+				new Instantiator("SkeletonAnimationFrame", typeof(SkeletonAnimationFrame),
+					delegate{  return new SkeletonAnimationFrame();  }),
+				new Instantiator("SoundComponent", typeof(SoundComponent),
+					delegate{  return new SoundComponent();  }),
+				new Instantiator("Timer", typeof(Timer),
+					delegate{  return new Timer();  }),
+				new Instantiator("SmoothStartAndFinishInterpolator", typeof(SmoothStartAndFinishInterpolator),
+					delegate{  return new SmoothStartAndFinishInterpolator();  }),
+				new Instantiator("MusicComponent", typeof(MusicComponent),
+					delegate{  return new MusicComponent();  }),
+				new Instantiator("FrameAnimation", typeof(FrameAnimation),
+					delegate{  return new FrameAnimation();  }),
+				new Instantiator("FrameAnimationFrame", typeof(FrameAnimationFrame),
+					delegate{  return new FrameAnimationFrame();  }),
+				new Instantiator("ParticlesEmitter", typeof(ParticlesEmitter),
+					delegate{  return new ParticlesEmitter();  }),
+				new Instantiator("WhileScriptCommand", typeof(WhileScriptCommand),
+					delegate{  return new WhileScriptCommand();  }),
+				new Instantiator("DragReceiverItem", typeof(DragReceiver),
+					delegate{  return new DragReceiver();  }),
+				new Instantiator("ReturnScriptCommand", typeof(ReturnScriptCommand),
+					delegate{  return new ReturnScriptCommand();  }),
+				new Instantiator("Variable", typeof(Variable),
+					delegate{  return new Variable();  }),
+			});
+		}
+	}
+}
