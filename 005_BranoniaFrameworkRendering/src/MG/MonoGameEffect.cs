@@ -15,6 +15,7 @@ namespace Branonia.Framework.Rendering.MG
             _effect = new BasicEffect(graphicsDevice)
             {
                 Texture = texture,
+                TextureEnabled = true,
                 VertexColorEnabled = true
             };
         }

@@ -202,14 +202,11 @@ namespace Branonia.Framework.Rendering.MG
             EffectsSetCount = 0;
             Finish();
             ClearInternal(color, depth);
-            // Resets the first eight sampler slots to clamped, linear sampling at the start of
-            // every frame.
+            // Sets the first eight sampler slots to clamped, linear sampling at the start of
+            // every frame. The device's states can't be changed, so a state is assigned.
             for (var n = 0; n < 8; n++)
             {
-                GraphicsDevice.SamplerStates[n].AddressU = TextureAddressMode.Clamp;
-                GraphicsDevice.SamplerStates[n].AddressV = TextureAddressMode.Clamp;
-                GraphicsDevice.SamplerStates[n].AddressW = TextureAddressMode.Clamp;
-                GraphicsDevice.SamplerStates[n].Filter = TextureFilter.Linear;
+                GraphicsDevice.SamplerStates[n] = SamplerState.LinearClamp;
             }
             // Depth testing and culling are turned off and alpha blending becomes the default for
             // the frame.

@@ -47,8 +47,8 @@ namespace Branonia.Framework.Rendering.MG
             if (!(renderDriver is MonoGameRenderDriver driver))
                 throw new ArgumentException("Argument type must be MonoGameRenderDriver", nameof(renderDriver));
 
-            // Each call builds a new Effect from the shared solid shader bytes.
-            return new MonoGameCustomEffect(driver.GraphicsDevice);
+            // Each call builds a new vertex-coloured BasicEffect; the solid shader can't be built here.
+            return new MonoGameEffect(driver.GraphicsDevice);
         }
 
 

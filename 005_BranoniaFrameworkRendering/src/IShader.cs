@@ -1,0 +1,7 @@
+namespace Branonia.Framework.Rendering
+{
+    public interface IShader
+    {
+        void ReleaseRenderResources();
+    }
+}

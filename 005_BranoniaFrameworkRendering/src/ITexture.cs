@@ -1,0 +1,7 @@
+namespace Branonia.Framework.Rendering
+{
+    public interface ITexture
+    {
+        void ReleaseRenderResources();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Branonia.Framework.Rendering
+{
+    public interface IVertexBuffer
+    {
+        void ReleaseRenderResources();
+    }
+}
