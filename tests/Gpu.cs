@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using Branonia.Framework.Rendering.MG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -9,6 +10,7 @@ namespace Branonia.Tests
 	/// <summary>
 	/// One real GraphicsDevice for the tests (SDL picks its offscreen driver when there is no
 	/// display), made and used on one thread, since a GL context belongs to the thread that made it.
+	/// It is registered as the game registers it, for the resource bundles.
 	/// </summary>
 	internal static class Gpu
 	{
@@ -27,6 +29,7 @@ namespace Branonia.Tests
 				var manager = new GraphicsDeviceManager(game) { PreferredBackBufferWidth = 64, PreferredBackBufferHeight = 64 };
 				((IGraphicsDeviceManager)manager).CreateDevice();
 				_device = manager.GraphicsDevice;
+				ServiceContainer.Default.AddService<IGraphicsDeviceService>(manager);
 				ready.Set();
 				foreach (var action in Work.GetConsumingEnumerable())
 					action();

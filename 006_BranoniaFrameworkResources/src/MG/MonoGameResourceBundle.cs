@@ -78,7 +78,7 @@ namespace Branonia.Framework.Resources.MG
     {
       try
       {
-        Texture2D texture = Texture2D.FromStream(_contentManager.ServiceProvider.GetService<IGraphicsDeviceService>().GraphicsDevice, stream);
+        Texture2D texture = Texture2D.FromStream(((IGraphicsDeviceService)_contentManager.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice, stream);
         return new MonoGameTexture(texture);
       }
       catch (Exception e)

@@ -7,7 +7,6 @@ using Branonia.Framework.SoundAdapter;
 using Branonia.Framework.SoundAdapter.Android;
 using Android.Graphics;
 using Android.Content;
-using Android.Runtime;
 
 namespace Branonia.Framework.Resources.MG.Android
 {
@@ -23,16 +22,24 @@ namespace Branonia.Framework.Resources.MG.Android
       public AndroidResourceBundle()
     {
     }
+
+      /// <summary>
+      /// The provider this bundle reads from: the shared Provider, unless a subclass has its own.
+      /// </summary>
+      protected virtual IResourceProvider BundleProvider
+      {
+        get { return Provider; }
+      }
       public ISoundTrack LoadSoundTrack(string path)
       {
         // The track is cached first so the mount path below points at a file that exists.
-        Provider.CacheResource("mp3", path);
-        return new AndroidSoundTrack(System.IO.Path.Combine(Provider.GetMountPath(),path));
+        BundleProvider.CacheResource("mp3", path);
+        return new AndroidSoundTrack(System.IO.Path.Combine(BundleProvider.GetMountPath(),path + ".mp3"));
       }
       public ISoundEffect LoadSoundEffect(string path)
       {
-        Provider.CacheResource("mp3", path);
-        return new AndroidSoundEffect(System.IO.Path.Combine(Provider.GetMountPath(),path));
+        BundleProvider.CacheResource("mp3", path);
+        return new AndroidSoundEffect(System.IO.Path.Combine(BundleProvider.GetMountPath(),path + ".mp3"));
       }
       /// <summary>
       /// Smallest power of two not below value, e.g. 300 gives 512 and 256 stays 256; zero or
@@ -52,7 +59,7 @@ namespace Branonia.Framework.Resources.MG.Android
       {
         try
         {
-          using(var baseStream = Provider.OpenResource("png", path+".png"))
+          using(var baseStream = BundleProvider.OpenResource("png", path+".png"))
           {
             Stream stream = baseStream;
           // InScaled = false keeps the decoded size equal to the file's pixel size, without
@@ -249,7 +256,7 @@ namespace Branonia.Framework.Resources.MG.Android
       /// </summary>
       public Stream LoadBytes(string path)
       {       
-        return Provider.OpenResource("raw", path);
+        return BundleProvider.OpenResource("raw", path);
       }
 
       /// <summary>

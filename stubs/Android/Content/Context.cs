@@ -1,0 +1,18 @@
+// Part of the Android stand-in: the app's context on the stand-in device (see Android/Device.cs).
+using Android.Content.Res;
+
+namespace Android.Content
+{
+	public class Context
+	{
+		public AssetManager Assets
+		{
+			get { return new AssetManager(); }
+		}
+
+		public Java.IO.File ExternalCacheDir
+		{
+			get { return new Java.IO.File(Device.Directory("storage", "Android", "data", "cache")); }
+		}
+	}
+}

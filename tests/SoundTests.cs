@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Threading;
+using Branonia.Framework.SoundAdapter.Android;
+using Xunit;
+
+namespace Branonia.Tests
+{
+	public class SoundTests
+	{
+		public static readonly string Silence = Path.Combine(AppContext.BaseDirectory, "data", "silence.mp3");
+
+		public SoundTests()
+		{
+			AndroidSoundEffectInstance.Context = new Android.Content.Context();
+		}
+
+		[Fact]
+		public void InstancePlaysLoopsPausesResumesAndStops()
+		{
+			var instance = new AndroidSoundEffect(Silence).CreateInstance();
+			Assert.True(instance.IsStoped);
+			Assert.InRange(instance.Duration, 0.45f, 0.65f);
+
+			instance.Play(true);
+			instance.SetVolume(0.5f);
+			Assert.True(instance.IsLooped);
+			Thread.Sleep(TimeSpan.FromSeconds(instance.Duration + 0.3));
+			Assert.False(instance.IsStoped);
+
+			instance.Pause();
+			Assert.False(instance.IsStoped);
+			instance.Resume();
+			Assert.False(instance.IsStoped);
+
+			instance.Stop();
+			Assert.True(instance.IsStoped);
+			instance.Resume();
+			Assert.True(instance.IsStoped);
+
+			instance.Play(false);
+			Assert.False(instance.IsLooped);
+			Assert.False(instance.IsStoped);
+			Thread.Sleep(TimeSpan.FromSeconds(instance.Duration + 0.3));
+			Assert.True(instance.IsStoped);
+			instance.ReleaseRenderResources();
+		}
+
+		[Fact]
+		public void EffectStopsWhatItsPlayStarted()
+		{
+			var effect = new AndroidSoundEffect(Silence);
+			effect.Play(true);
+			effect.Stop();
+			effect.Play(false);
+			effect.ReleaseRenderResources();
+		}
+
+		[Fact]
+		public void TracksShareOneChannel()
+		{
+			var first = new AndroidSoundTrack(Silence);
+			var second = new AndroidSoundTrack(Silence);
+
+			first.Play();
+			first.Pause();
+			first.Resume();
+			second.Play();
+			second.SetVolume(0.3f);
+			first.Resume();
+			second.Stop();
+			second.Resume();
+			first.Play();
+		}
+	}
+}
