@@ -4,6 +4,11 @@ using System.Threading;
 using Branonia.Framework.Rendering.MG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Xunit;
+
+// The engine keeps shared state (the serializer's instance, the log, the sound channel), so the
+// tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Branonia.Tests
 {

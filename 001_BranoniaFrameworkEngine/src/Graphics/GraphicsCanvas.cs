@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Branonia.Framework.Engine.Graphics.Mesh;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Rendering;
 

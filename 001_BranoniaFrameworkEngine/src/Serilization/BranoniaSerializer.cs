@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Branonia.Framework.Engine.Serilization.Attributes;
-using Branonia.Framework.Objects;
 using Branonia.Framework.Serialization;
 using TypeInfo = Branonia.Framework.Serialization.TypeInfo;
 
@@ -273,14 +272,15 @@ namespace Branonia.Framework.Engine.Serilization
             {
                 var genericType = type.GetGenericTypeDefinition();
                 // The arity suffix is cut from the generic name and the argument names are added
-                // inside angle brackets, for example List`1 of Int32 becomes "List<Int32>".
+                // inside angle brackets, comma separated: List`1 of Int32 becomes "List<Int32>",
+                // Dictionary`2 of String and Int32 "Dictionary<String, Int32>".
                 typeName = genericType.Name.Remove(genericType.Name.IndexOf('`'));
 
                 var parameters = type.GetGenericArguments();
                 typeName += "<";
                 foreach (var parameter in parameters)
                 {
-                    typeName += GenerateTypeName(parameter);
+                    typeName += (typeName.EndsWith("<") ? "" : ", ") + GenerateTypeName(parameter);
                 }
                 typeName += ">";
             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Branonia.Framework.Engine.Graphics.Mesh;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Mathematics.Geometry;
 
