@@ -10,7 +10,6 @@ using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Objects.Models.Scenes;
 using Branonia.Framework.Utilities;
 using System.IO;
-using Branonia.Framework.Capability;
 
 namespace Branonia.Framework.Objects
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Branonia.Framework.Capability;
 using Branonia.Framework.Engine;
 using Branonia.Framework.Engine.Content;
 using Branonia.Framework.Engine.Graphics;
@@ -17,10 +16,8 @@ using Branonia.Framework.Objects.Models.Components;
 using Branonia.Framework.Objects.Models.Entities;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Scenes;
-using Branonia.Framework.Render;
 using Branonia.Framework.Script;
 using Branonia.Framework.Utilities;
-using TextBox = Branonia.Framework.Objects.Models.Entities.Texts.TextBox;
 
 namespace Branonia.Framework.Objects
 {
@@ -122,7 +119,7 @@ namespace Branonia.Framework.Objects
             // allowed.
             if (!_scriptMachineDone)
             {
-                _scriptMachineDone = !ScriptMachine.DoStep();
+                _scriptMachineDone = !ScriptMachine.DoStep(null);
             }
             if (Splash != null)
                 if (Splash.Visible)

@@ -2,7 +2,6 @@ using System;
 using Box2D.Collision.Shapes;
 using Box2D.Common;
 using Branonia.Framework.Mathematics;
-using Branonia.Framework.Utilities.Extentions;
 using Branonia.Framework.Mathematics.Geometry;
 namespace Branonia.Framework.Objects.Models
 {

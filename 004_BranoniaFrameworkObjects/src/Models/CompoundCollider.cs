@@ -1,6 +1,5 @@
 using System;
 using Branonia.Framework.Mathematics;
-using Branonia.Framework.Utilities.Extentions;
 using Branonia.Framework.Mathematics.Geometry;
 using System.Collections.Generic;
 

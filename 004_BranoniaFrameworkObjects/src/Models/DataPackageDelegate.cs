@@ -1,5 +1,4 @@
 using System;
-using Branonia.Framework.Capability.Localization;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Components;
 using Branonia.Framework.Objects.Models.Scenes;

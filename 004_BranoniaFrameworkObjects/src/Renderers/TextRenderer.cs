@@ -27,14 +27,14 @@ namespace Branonia.Framework.Objects.Renderers
             // visible and pickable.
             if (fs == null || !fs.Bounds.IsValid())
             {
-                context.Canvas.DrawTriangles(
+                context.Canvas.DrawTriangles(new[] {
                     new Vector(-50, -50),
                     new Vector(-50, 50),
                     new Vector(50, 50),
                     new Vector(-50, -50),
                     new Vector(50, 50),
                     new Vector(50, -50)
-                    );
+                    });
                 return;
             }
             if (fs.Chars.Count == 0)

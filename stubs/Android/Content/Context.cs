@@ -1,4 +1,5 @@
 // Part of the Android stand-in: the app's context on the stand-in device (see Android/Device.cs).
+using Android.Content.PM;
 using Android.Content.Res;
 
 namespace Android.Content
@@ -8,6 +9,16 @@ namespace Android.Content
 		public AssetManager Assets
 		{
 			get { return new AssetManager(); }
+		}
+
+		public PackageManager PackageManager
+		{
+			get { return new PackageManager(); }
+		}
+
+		public string PackageName
+		{
+			get { return Manifest.PackageName; }
 		}
 
 		public Java.IO.File ExternalCacheDir

@@ -1,5 +1,4 @@
 using Branonia.Framework.Mathematics;
-using Branonia.Framework.Utilities.Serilization.Interface;
 namespace Branonia.Framework.Objects.Models.Abstracts
 {
 	/// <summary>

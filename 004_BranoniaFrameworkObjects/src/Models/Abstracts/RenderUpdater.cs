@@ -1,6 +1,5 @@
 using Branonia.Framework.Engine.Graphics;
 using Branonia.Framework.Engine.Graphics.GeometryTree;
-using Branonia.Framework.Engine.GraphicsLibraries.OpenGLES;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Mathematics.Geometry;
 using Branonia.Framework.Rendering;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Resources;
-using Branonia.Framework.Utilities.Serilization.Interface;
 using Branonia.Framework.Localization;
 
 namespace Branonia.Framework.Objects.Models.Abstracts

@@ -1,4 +1,3 @@
-using Branonia.Framework.Capabilty;
 using Branonia.Framework.Engine;
 using Branonia.Framework.Engine.Serilization.Attributes;
 using Branonia.Framework.Localization;
@@ -10,7 +9,6 @@ using Branonia.Framework.Objects.Models.Entities;
 using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Objects.Models.Scenes;
 using Branonia.Framework.Rendering;
-using Branonia.Framework.Rendering.Utilities;
 using Branonia.Framework.Script;
 using System;
 using System.Collections.Generic;
@@ -739,7 +737,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
         }
 
         /// <summary>
-        /// Under a parent whose ChildsVisibility is not Free, showing one child hides all of its
+        /// Under a parent whose ChildsVisibility is One, showing one child hides all of its
         /// siblings. Hiding a child never affects the others.
         /// </summary>
         void ApplyVisibility()
@@ -747,7 +745,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
             if (Parent == null)
                 return;
 
-            if (Parent.ChildsVisibility == ChildsVisibility.Free)
+            if (Parent.ChildsVisibility == ChildsVisibility.All)
                 return;
 
             if (!_visible)

@@ -1,9 +1,7 @@
 using System;
 using System.Drawing.Design;
-using Branonia.Framework.Capability.Rendering;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Components;
-using Branonia.Framework.Objects.Models.Components.Renders;
 using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Objects.Models.Scenes;
 using System.Collections.Generic;

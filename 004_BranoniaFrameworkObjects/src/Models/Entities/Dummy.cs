@@ -1,5 +1,4 @@
 using Branonia.Framework.Objects.Models.Components;
-using Branonia.Framework.Objects.Models.Components.Renders;
 using Branonia.Framework.Mathematics;
 
 namespace Branonia.Framework.Objects.Models.Entities

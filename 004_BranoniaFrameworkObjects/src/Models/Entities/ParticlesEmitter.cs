@@ -5,7 +5,6 @@ using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Components;
 using Branonia.Framework.Objects.Models.Editors;
 using Branonia.Framework.Objects.Models.Resources;
-using Branonia.Framework.Objects.Models.Serialization;
 using System.ComponentModel;
 using System.Linq;
 using Color = Branonia.Framework.Mathematics.Color;

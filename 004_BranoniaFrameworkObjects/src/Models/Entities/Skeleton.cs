@@ -8,7 +8,6 @@ using Branonia.Framework.Objects.Models.Components.Animations;
 using Branonia.Framework.Objects.Models.Editors;
 using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Objects.Models.Scenes;
-using Branonia.Framework.Objects.Models.Serialization;
 using Branonia.Framework.Rendering;
 using System.Collections.Generic;
 using System.ComponentModel;

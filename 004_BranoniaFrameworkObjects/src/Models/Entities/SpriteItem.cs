@@ -7,14 +7,12 @@ using Branonia.Framework.Objects.Models.Components.Animations;
 using Branonia.Framework.Objects.Models.Editors;
 using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Rendering;
-using Branonia.Framework.Scripts;
 using Branonia.Framework.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Color = Branonia.Framework.Mathematics.Color;
-using ExtendedColor = Branonia.Framework.Mathematics.ExtendedColor;
 
 namespace Branonia.Framework.Objects.Models.Entities
 {

@@ -207,7 +207,7 @@ namespace Branonia.Framework.Objects.Models.Entities
                     new SpriteBatchedVertex(Transform.Position - new Vector(10, -10), uint.MaxValue, 0, 0, false),
                     new SpriteBatchedVertex(Transform.Position - new Vector(10, 10), uint.MaxValue, 0, 0, false),
                     new SpriteBatchedVertex(Transform.Position - new Vector(-10, 10), uint.MaxValue, 0, 0, false),
-                });
+                }, null);
                 return;
             }
 
@@ -220,7 +220,7 @@ namespace Branonia.Framework.Objects.Models.Entities
 
             Matrix m = GetFullTransform();
 
-            SetSpriteBatchItems(new GeometryTree.BatchItem[fs.Chars.Count]);
+            SetSpriteBatchItems(new Engine.Graphics.GeometryTree.BatchItem[fs.Chars.Count]);
 
             // The second argument is true only while the object belongs to a splash scene.
             Texture texture = renderEngine.GetTexture(ri.ResourceFile, ActualScene is Scenes.SplashScene);
@@ -233,7 +233,7 @@ namespace Branonia.Framework.Objects.Models.Entities
             for (int i = 0; i < fs.Chars.Count; i++)
             {
                 FontStringChar fontStringChar = fs.Chars[i];
-                BatchItems[i] = new GeometryTree.BatchItem
+                BatchItems[i] = new Engine.Graphics.GeometryTree.BatchItem
                 {
                     AdditiveBlend = AdditiveBlend,
                     Texture = texture,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Branonia.Framework.Objects.Models.Abstracts;
-using Branonia.Framework.Objects.Models.Objects;
 
 namespace Branonia.Framework.Objects.Models.Resources
 {

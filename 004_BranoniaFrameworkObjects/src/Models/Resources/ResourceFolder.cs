@@ -5,7 +5,6 @@ using System.Drawing.Design;
 using System.Linq;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Editors;
-using Branonia.Framework.Objects.Models.Objects;
 
 namespace Branonia.Framework.Objects.Models.Resources
 {

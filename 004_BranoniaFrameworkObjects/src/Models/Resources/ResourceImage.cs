@@ -3,7 +3,6 @@ using System.Drawing.Design;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Components;
 using Branonia.Framework.Objects.Models.Editors;
-using Branonia.Framework.Objects.Models.Objects;
 
 namespace Branonia.Framework.Objects.Models.Resources
 {

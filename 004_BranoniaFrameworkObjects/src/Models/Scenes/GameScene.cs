@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Editors;
-using Branonia.Framework.Serilization;
 
 namespace Branonia.Framework.Objects.Models.Scenes
 {

@@ -3,7 +3,6 @@ using Branonia.Framework.Localization;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Scenes;
-using Branonia.Framework.Serilization;
 using Branonia.Framework.Resources;
 
 

@@ -255,7 +255,7 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
             // Sounds and scripts fire once per frame change, not on every update tick.
             if (evf != _lastFrame) {
                 if (evf.Sound != null && playsScriptsAndSounds)
-                    Package.SoundPlayer.PlayEffect(evf.Sound);
+                    Package.SoundPlayer.PlayEffect(evf.Sound, false);
                 if (evf.CloseIn != null && playsScriptsAndSounds) {
                     ((EventAnimationFrame) evf.CloseIn).Rise(Source);
                 }

@@ -1,0 +1,9 @@
+namespace Branonia.Framework.Objects.Models.Abstracts
+{
+	/// <summary>
+	/// Marks an object whose outline the editor can edit as a polyline.
+	/// </summary>
+	public interface IEditablePolyline
+	{
+	}
+}

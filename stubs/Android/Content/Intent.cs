@@ -1,0 +1,7 @@
+// Part of the Android stand-in: a request to another part of the system.
+namespace Android.Content
+{
+	public class Intent
+	{
+	}
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Windows Forms design-time editor types, which .NET on Linux lacks: what 004's
+// Editor* classes override and name in their [Editor] attributes. No property grid runs here.
+using System.ComponentModel;
+
+namespace System.Drawing.Design
+{
+	public enum UITypeEditorEditStyle
+	{
+		None,
+		Modal,
+		DropDown,
+	}
+
+	public class UITypeEditor
+	{
+		public virtual UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.None;
+		}
+
+		public virtual object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			return value;
+		}
+	}
+}

@@ -1,0 +1,302 @@
+using System.IO;
+using System.Linq;
+using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Mathematics;
+using Branonia.Framework.Objects;
+using Branonia.Framework.Objects.Models;
+using Branonia.Framework.Objects.Models.Entities;
+using Branonia.Framework.Objects.Models.Events;
+using Branonia.Framework.Objects.Models.Scenes;
+using Xunit;
+
+namespace Branonia.Tests
+{
+	public class ObjectsTests
+	{
+		/// <summary>
+		/// A 100 by 100 sprite centred at (x, y) in the scene; the default camera shows the scene
+		/// area (0, 0)-(1024, -768) on a 1024 by 768 window.
+		/// </summary>
+		private static SpriteItem Sprite(Layer layer, string name, float x, float y)
+		{
+			var sprite = new SpriteItem(layer, name, new ObjectTransform()) { UserInteractions = true };
+			sprite.Transform.Position = new Vector(x, y);
+			layer.AddObject(sprite);
+			return sprite;
+		}
+
+		private static GameScene Menu(DataPackage package)
+		{
+			var scene = package.AddGameScene("sc_menu");
+			package.CurrentScene = scene;
+			return scene;
+		}
+
+		[Fact]
+		public void PackageRoundTripsThroughTheSerializerAndItsObjectsCloneAndReset()
+		{
+			var package = Play.Package();
+			var scene = Menu(package);
+			var sprite = Sprite(scene.Layers[0], "button", 100, -200);
+			Play.Script(sprite.Up, "log.Message('up');");
+			package.SetVariable("score", 3);
+
+			var stream = new MemoryStream();
+			BranoniaSerializer.Instance.Serialize(package, stream);
+			var read = (DataPackage)BranoniaSerializer.Instance.Deserialize(new MemoryStream(stream.ToArray()));
+
+			var readScene = read.FindSceneByName("sc_menu");
+			Assert.Same(readScene, read.CurrentScene);
+			var readSprite = (SpriteItem)readScene.FindObjectByName("button");
+			Assert.Equal(new Vector(100, -200), readSprite.Transform.Position);
+			Assert.Equal("log.Message('up');", readSprite.Up.Script.Commands.Childs[0].ScriptText);
+			Assert.Equal(3d, System.Convert.ToDouble(read.GetVariable("score")));
+
+			var clone = (SpriteItem)readSprite.Clone();
+			Assert.NotEqual(readSprite.Id, clone.Id);
+			Assert.Equal(readSprite.Transform.Position, clone.Transform.Position);
+
+			readSprite.SaveLocalState();
+			readSprite.Transform.Position = new Vector(1, 1);
+			readSprite.Visible = false;
+			readSprite.Reset();
+			Assert.Equal(new Vector(100, -200), readSprite.Transform.Position);
+			Assert.True(readSprite.Visible);
+		}
+
+		[Fact]
+		public void DownThenUpOnAControlRunsItsScriptsAndThoseOfItsParents()
+		{
+			var package = Play.Package();
+			var scene = Menu(package);
+			var panel = Sprite(scene.Layers[0], "panel", 512, -384);
+			var button = new SpriteItem(scene.Layers[0], "button", new ObjectTransform()) { UserInteractions = true };
+			button.Transform.Position = new Vector(512, -384, -1);
+			panel.AddObject(button);
+			Play.Script(button.Down, "log.Message('down ' + senderName);");
+			Play.Script(button.Up, "log.Message('up ' + senderName);");
+			Play.Script(panel.Up, "log.Message('up ' + senderName);");
+			var other = Sprite(scene.Layers[0], "other", 100, -100);
+			Play.Script(other.Up, "log.Message('up ' + senderName);");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				Play.Touch(player, 512, 384, MotionType.Down);
+				Play.Touch(player, 512, 384, MotionType.Up);
+				Play.Touch(player, 600, 600, MotionType.Up);
+			});
+
+			Assert.Equal(new[] { "down button", "up button", "up panel" }, Play.Log);
+		}
+
+		private static SceneManager Scenes(BranoniaPlayer player)
+		{
+			return player.Context.SceneManager;
+		}
+
+		[Fact]
+		public void LoadSceneShowsTheSplashAtOnceThenLoadsTheSceneLazily()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			menu.Loaded = Play.Script(new Event(), "game.LoadScene('sc_next');");
+			var next = package.AddGameScene("sc_next");
+			Sprite(next.Layers[0], "ball", 512, -384);
+			next.Loaded = Play.Script(new Event(), "log.Message('loaded ' + object.Get('ball').Name);");
+			next.Initialized = Play.Script(new Event(), "log.Message('initialized');");
+			next.Splash = package.AddSplashScene("splash");
+			next.Splash.Initialized = Play.Script(new Event(), "log.Message('splash');");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package, new[] { next });
+				for (var i = 0; i < 50 && Scenes(player).Splash == null; i++)
+					Play.Frames(player, 1);
+				var splash = Scenes(player).Splash;
+				Assert.True(splash.Visible);
+				Assert.True(Scenes(player).isLoading);
+				Play.Frames(player, 20);
+
+				Assert.Equal("sc_next", Scenes(player).Scene.Name);
+				Assert.NotNull(splash);
+				Assert.False(splash.Visible);
+				Assert.False(Scenes(player).isLoading);
+			});
+
+			Assert.Equal(new[] { "splash", "loaded ball", "initialized" }, Play.Log);
+		}
+
+		[Fact]
+		public void TransformAnimationsMoveAndFadeOverTime()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			Sprite(menu.Layers[0], "ball", 100, -100);
+			menu.Loaded = Play.Script(new Event(), "object.SetPosition('ball', 300, -100, 0, 1);", "object.SetOpacity('ball', 0, 1);");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				var ball = Scenes(player).Scene.FindObjectByName("ball");
+				Play.Frames(player, 10);
+				Assert.InRange(ball.Transform.Position.X, 120f, 280f);
+				Assert.InRange(ball.Color.A, 10, 245);
+				Play.Frames(player, 20);
+				Assert.Equal(new Vector(300, -100), ball.Transform.Position);
+				Assert.Equal(0, ball.Color.A);
+			});
+		}
+
+		[Fact]
+		public void FrameAnimationShowsEachFrameForItsTime()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			var ball = Sprite(menu.Layers[0], "ball", 100, -100);
+			var walk = new Branonia.Framework.Objects.Models.Resources.ResourceFrameAnimation("walk");
+			walk.Frames = new[] { "one", "two", "three" }.Select(name => new Branonia.Framework.Objects.Models.Resources.FrameAnimationFrameResource
+			{
+				Texture = new Branonia.Framework.Objects.Models.Resources.ResourceImage(name), Diration = 0.5f, SizeX = 1, SizeY = 1, FrameSizeX = 10, FrameSizeY = 10,
+			}).ToArray();
+			package.Resources.Resources.Add(walk);
+			ball.Components.Add(new Branonia.Framework.Objects.Models.Components.Animations.FrameAnimation { Name = "walk", Object = ball, FrameAnimationResource = walk });
+			menu.Loaded = Play.Script(new Event(), "spriteanimation.Play('ball', 'walk', false, false);");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				var sprite = (SpriteItem)Scenes(player).Scene.FindObjectByName("ball");
+				Play.Frames(player, 4);
+				Assert.Equal("one", sprite.Image.Name);
+				Play.Frames(player, 10);
+				Assert.Equal("two", sprite.Image.Name);
+				Play.Frames(player, 10);
+				Assert.Equal("three", sprite.Image.Name);
+			});
+		}
+
+		[Fact]
+		public void TimerRaisesItsEventEveryInterval()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			var timer = new Timer(menu.Layers[0], "tick") { Interval = 0.5f };
+			timer.Time = Play.Script(new Event(), "log.Message('tick');");
+			menu.Layers[0].AddObject(timer);
+			timer.Enabled = true;
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				Play.Log.Clear();
+				Play.Frames(player, 40);
+			});
+
+			Assert.InRange(Play.Log.Count(line => line == "tick"), 3, 4);
+		}
+
+		[Fact]
+		public void DropOnAReceiverIsKeptAndElsewhereSpringsBack()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			var piece = Sprite(menu.Layers[0], "piece", 200, -384);
+			piece.Draggable = true;
+			piece.BackAfterDrag = true;
+			piece.DragReceivers.Add(new Branonia.Framework.Objects.Models.Abstracts.DragReceiver { ObjectName = "target" });
+			Play.Script(piece.Drag, "log.Message(object.AreCollided('piece', 'target'));");
+			piece.Drag.Script.Commands.Add(new Branonia.Framework.Script.ReturnScriptCommand { ScriptText = "true" });
+			Sprite(menu.Layers[0], "target", 800, -384);
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				var moved = Scenes(player).Scene.FindObjectByName("piece");
+				Play.Touch(player, 200, 384, MotionType.Down);
+				Play.Touch(player, 500, 384, MotionType.Move);
+				Play.Touch(player, 790, 384, MotionType.Move);
+				Play.Touch(player, 790, 384, MotionType.Up);
+				Play.Frames(player, 10);
+				var dropped = moved.Transform.Position;
+				Assert.InRange(dropped.X, 780, 800);
+
+				Play.Touch(player, 790, 384, MotionType.Down);
+				Play.Touch(player, 790, 700, MotionType.Move);
+				Play.Touch(player, 790, 700, MotionType.Up);
+				Assert.InRange(moved.Transform.Position.Y, -710, -690);
+				Play.Frames(player, 10);
+				Assert.Equal(dropped, moved.Transform.Position);
+			});
+
+			Assert.Equal(new[] { "True" }, Play.Log);
+		}
+
+		[Fact]
+		public void VariablesAreSavedInTheDataDirAndReadOnTheNextStart()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			menu.Loaded = Play.Script(new Event(), "if (variable.GetValue('score') == null) { variable.SetValue('score', 5); log.Message('saved'); } else log.Message('read ' + variable.GetValue('score'));");
+
+			Gpu.Run(device =>
+			{
+				Play.Frames(Play.Start(device, package), 10);
+				Play.Frames(Play.Start(device, package), 10);
+			});
+
+			Assert.Equal(new[] { "saved", "read 5" }, Play.Log);
+			Assert.True(File.Exists(Path.Combine(Play.Device, "data", "data", "com.branonia.game", "variables.pkg")));
+		}
+
+		[Fact]
+		public void BillingAnswersUnpaidAndCachesWhatWasBought()
+		{
+			var package = Play.Package();
+			Menu(package).Loaded = Play.Script(new Event(),
+				"asyncResult = billing.PurchaseProduct('full');",
+				"asyncResult = billing.PurchaseProduct('gift');",
+				"log.Message(billing.IsProductPurchased('full') + ' ' + billing.IsProductPurchased('gift'));");
+			var again = new DataPackage();
+			Menu(again).Loaded = Play.Script(new Event(),
+				"log.Message(billing.IsProductPurchased('gift'));",
+				"asyncResult = billing.RestorePurchases(['full', 'gift']);",
+				"log.Message(billing.IsProductPurchased('full') + ' ' + billing.IsProductPurchased('gift'));");
+			global::Framework.Utilities.Billing.StoreBilling.GrantForTest("gift");
+
+			Gpu.Run(device =>
+			{
+				Play.FramesUntil(Play.Start(device, package), () => Play.Log.Count == 1);
+				Play.FramesUntil(Play.Start(device, again), () => Play.Log.Count == 3);
+			});
+
+			Assert.Equal(new[] { "false true", "True", "false true" }, Play.Log);
+			Assert.True(File.Exists(Path.Combine(global::Framework.Utilities.Billing.Android.BillingConfigurator.CacheFolder, "localData")));
+		}
+
+		[Fact]
+		public void BackPressedReachesTheSceneThenItsGuiButNotWhileLoading()
+		{
+			var package = Play.Package();
+			var menu = Menu(package);
+			menu.Gui = package.AddGuiScene("gui");
+			menu.BackPressed = Play.Script(new Event { Sync = true }, "log.Message('scene back');");
+			menu.Gui.BackPressed = Play.Script(new Event { Sync = true }, "log.Message('gui back');");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				BranoniaContext.Platform.BackPressed(null, null);
+				Play.Frames(player, 10);
+				BranoniaContext.Platform.BackPressed(null, null);
+			});
+
+			Assert.Equal(new[] { "scene back", "gui back" }, Play.Log);
+		}
+	}
+}
