@@ -7,6 +7,7 @@ using Branonia.Framework.Objects.Models;
 using Branonia.Framework.Objects.Models.Entities;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Scenes;
+using SampleContent;
 using Xunit;
 
 namespace Branonia.Tests
@@ -38,7 +39,7 @@ namespace Branonia.Tests
 			var package = Play.Package();
 			var scene = Menu(package);
 			var sprite = Sprite(scene.Layers[0], "button", 100, -200);
-			Play.Script(sprite.Up, "log.Message('up');");
+			Sample.Script(sprite.Up, "log.Message('up');");
 			package.SetVariable("score", 3);
 
 			var stream = new MemoryStream();
@@ -73,11 +74,11 @@ namespace Branonia.Tests
 			var button = new SpriteItem(scene.Layers[0], "button", new ObjectTransform()) { UserInteractions = true };
 			button.Transform.Position = new Vector(512, -384, -1);
 			panel.AddObject(button);
-			Play.Script(button.Down, "log.Message('down ' + senderName);");
-			Play.Script(button.Up, "log.Message('up ' + senderName);");
-			Play.Script(panel.Up, "log.Message('up ' + senderName);");
+			Sample.Script(button.Down, "log.Message('down ' + senderName);");
+			Sample.Script(button.Up, "log.Message('up ' + senderName);");
+			Sample.Script(panel.Up, "log.Message('up ' + senderName);");
 			var other = Sprite(scene.Layers[0], "other", 100, -100);
-			Play.Script(other.Up, "log.Message('up ' + senderName);");
+			Sample.Script(other.Up, "log.Message('up ' + senderName);");
 
 			Gpu.Run(device =>
 			{
@@ -101,13 +102,13 @@ namespace Branonia.Tests
 		{
 			var package = Play.Package();
 			var menu = Menu(package);
-			menu.Loaded = Play.Script(new Event(), "game.LoadScene('sc_next');");
+			menu.Loaded = Sample.Script(new Event(), "game.LoadScene('sc_next');");
 			var next = package.AddGameScene("sc_next");
 			Sprite(next.Layers[0], "ball", 512, -384);
-			next.Loaded = Play.Script(new Event(), "log.Message('loaded ' + object.Get('ball').Name);");
-			next.Initialized = Play.Script(new Event(), "log.Message('initialized');");
+			next.Loaded = Sample.Script(new Event(), "log.Message('loaded ' + object.Get('ball').Name);");
+			next.Initialized = Sample.Script(new Event(), "log.Message('initialized');");
 			next.Splash = package.AddSplashScene("splash");
-			next.Splash.Initialized = Play.Script(new Event(), "log.Message('splash');");
+			next.Splash.Initialized = Sample.Script(new Event(), "log.Message('splash');");
 
 			Gpu.Run(device =>
 			{
@@ -134,7 +135,7 @@ namespace Branonia.Tests
 			var package = Play.Package();
 			var menu = Menu(package);
 			Sprite(menu.Layers[0], "ball", 100, -100);
-			menu.Loaded = Play.Script(new Event(), "object.SetPosition('ball', 300, -100, 0, 1);", "object.SetOpacity('ball', 0, 1);");
+			menu.Loaded = Sample.Script(new Event(), "object.SetPosition('ball', 300, -100, 0, 1);", "object.SetOpacity('ball', 0, 1);");
 
 			Gpu.Run(device =>
 			{
@@ -163,7 +164,7 @@ namespace Branonia.Tests
 			}).ToArray();
 			package.Resources.Resources.Add(walk);
 			ball.Components.Add(new Branonia.Framework.Objects.Models.Components.Animations.FrameAnimation { Name = "walk", Object = ball, FrameAnimationResource = walk });
-			menu.Loaded = Play.Script(new Event(), "spriteanimation.Play('ball', 'walk', false, false);");
+			menu.Loaded = Sample.Script(new Event(), "spriteanimation.Play('ball', 'walk', false, false);");
 
 			Gpu.Run(device =>
 			{
@@ -185,7 +186,7 @@ namespace Branonia.Tests
 			var package = Play.Package();
 			var menu = Menu(package);
 			var timer = new Timer(menu.Layers[0], "tick") { Interval = 0.5f };
-			timer.Time = Play.Script(new Event(), "log.Message('tick');");
+			timer.Time = Sample.Script(new Event(), "log.Message('tick');");
 			menu.Layers[0].AddObject(timer);
 			timer.Enabled = true;
 
@@ -209,7 +210,7 @@ namespace Branonia.Tests
 			piece.Draggable = true;
 			piece.BackAfterDrag = true;
 			piece.DragReceivers.Add(new Branonia.Framework.Objects.Models.Abstracts.DragReceiver { ObjectName = "target" });
-			Play.Script(piece.Drag, "log.Message(object.AreCollided('piece', 'target'));");
+			Sample.Script(piece.Drag, "log.Message(object.AreCollided('piece', 'target'));");
 			piece.Drag.Script.Commands.Add(new Branonia.Framework.Script.ReturnScriptCommand { ScriptText = "true" });
 			Sprite(menu.Layers[0], "target", 800, -384);
 
@@ -242,7 +243,7 @@ namespace Branonia.Tests
 		{
 			var package = Play.Package();
 			var menu = Menu(package);
-			menu.Loaded = Play.Script(new Event(), "if (variable.GetValue('score') == null) { variable.SetValue('score', 5); log.Message('saved'); } else log.Message('read ' + variable.GetValue('score'));");
+			menu.Loaded = Sample.Script(new Event(), "if (variable.GetValue('score') == null) { variable.SetValue('score', 5); log.Message('saved'); } else log.Message('read ' + variable.GetValue('score'));");
 
 			Gpu.Run(device =>
 			{
@@ -258,12 +259,12 @@ namespace Branonia.Tests
 		public void BillingAnswersUnpaidAndCachesWhatWasBought()
 		{
 			var package = Play.Package();
-			Menu(package).Loaded = Play.Script(new Event(),
+			Menu(package).Loaded = Sample.Script(new Event(),
 				"asyncResult = billing.PurchaseProduct('full');",
 				"asyncResult = billing.PurchaseProduct('gift');",
 				"log.Message(billing.IsProductPurchased('full') + ' ' + billing.IsProductPurchased('gift'));");
 			var again = new DataPackage();
-			Menu(again).Loaded = Play.Script(new Event(),
+			Menu(again).Loaded = Sample.Script(new Event(),
 				"log.Message(billing.IsProductPurchased('gift'));",
 				"asyncResult = billing.RestorePurchases(['full', 'gift']);",
 				"log.Message(billing.IsProductPurchased('full') + ' ' + billing.IsProductPurchased('gift'));");
@@ -285,8 +286,8 @@ namespace Branonia.Tests
 			var package = Play.Package();
 			var menu = Menu(package);
 			menu.Gui = package.AddGuiScene("gui");
-			menu.BackPressed = Play.Script(new Event { Sync = true }, "log.Message('scene back');");
-			menu.Gui.BackPressed = Play.Script(new Event { Sync = true }, "log.Message('gui back');");
+			menu.BackPressed = Sample.Script(new Event { Sync = true }, "log.Message('scene back');");
+			menu.Gui.BackPressed = Sample.Script(new Event { Sync = true }, "log.Message('gui back');");
 
 			Gpu.Run(device =>
 			{

@@ -1,27 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using Branonia.Framework.Engine.Serilization;
 using Branonia.Framework.Objects;
 using Branonia.Framework.Objects.Models;
-using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Scenes;
 using Branonia.Framework.Rendering;
 using Branonia.Framework.Rendering.MG;
 using Branonia.Framework.Resources.MG.Android;
-using Branonia.Framework.Script;
 using Branonia.Framework.SoundAdapter.Android;
-using Branonia.Framework.Utilities;
+using Branonia.Framework.Resources;
 using Framework.Utilities.Billing.Android;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Branonia.Tests
 {
 	/// <summary>
-	/// Plays packages built in code the way the game does: the package and its lazily loaded
-	/// scenes lie in a zip bundle that stands as the resource provider, and a BranoniaPlayer loads
-	/// them on the test device. Log lines are collected.
+	/// Plays packages built in code the way the game does: the package, its lazily loaded scenes
+	/// and their files lie in the expansion file on the test device, and a BranoniaPlayer loads
+	/// them through the expansion-file provider. Log lines are collected.
 	/// </summary>
 	internal static class Play
 	{
@@ -38,58 +35,57 @@ namespace Branonia.Tests
 			Branonia.Framework.Utilities.Log.Instance.AnyLogHandler += (sender, e) => Log.Add(e.Value);
 		}
 
+		public static readonly string Expansion = Path.Combine(Device, "storage", "Android", "obb", "com.branonia.game", "main.1.com.branonia.game.obb");
+
 		/// <summary>
-		/// A new package, with the device and the log made fresh.
+		/// Makes the device and the log fresh.
 		/// </summary>
-		public static DataPackage Package()
+		public static void Reset()
 		{
 			if (Directory.Exists(Device))
 				Directory.Delete(Device, true);
+			BillingConfigurator.CacheFolder = Path.Combine(Device, "billing");
 			Directory.CreateDirectory(BillingConfigurator.CacheFolder);
 			Log.Clear();
 			BranoniaContext.Platform = new EditorPlatform();
+		}
+
+		public static DataPackage Package()
+		{
+			Reset();
 			return new DataPackage();
 		}
 
 		/// <summary>
-		/// Adds one script command a line to the event.
-		/// </summary>
-		public static T Script<T>(T value, params string[] lines) where T : Event
-		{
-			foreach (var line in lines)
-				value.Script.Commands.Add(new ScriptCommand { ScriptText = line });
-			return value;
-		}
-
-		/// <summary>
 		/// Writes package.pkg, each lazy scene as its .moonscene (left empty in the package) and the
-		/// extra files into the bundle, then loads it into a new player.
+		/// extra files into a folder, imports it into the device's expansion file, and loads it
+		/// through the expansion-file provider into a new player.
 		/// </summary>
-		public static BranoniaPlayer Start(GraphicsDevice device, DataPackage package, GameScene[] lazyScenes = null, Dictionary<string, byte[]> files = null)
+		public static BranoniaPlayer Start(GraphicsDevice device, DataPackage package, GameScene[] lazyScenes = null, Action<string> files = null)
 		{
-			var zip = Path.Combine(Device, "bundle-" + Guid.NewGuid() + ".zip");
-			using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+			var folder = Path.Combine(Device, "bundle-" + Guid.NewGuid());
+			Directory.CreateDirectory(folder);
+			foreach (var scene in lazyScenes ?? new GameScene[0])
 			{
-				foreach (var scene in lazyScenes ?? new GameScene[0])
-				{
-					Write(archive, scene.Name + ".moonscene", scene);
-					scene.Layers = new List<Layer>();
-				}
-				Write(archive, "package.pkg", package);
-				foreach (var file in files ?? new Dictionary<string, byte[]>())
-					using (var stream = archive.CreateEntry(file.Key).Open())
-						stream.Write(file.Value, 0, file.Value.Length);
+				Write(Path.Combine(folder, scene.Name + ".moonscene"), scene);
+				scene.Layers = new List<Layer>();
 			}
+			Write(Path.Combine(folder, "package.pkg"), package);
+			if (files != null)
+				files(folder);
 
-			AndroidResourceBundle.Provider = new AndroidResourceZipBundle(zip);
+			if (File.Exists(Expansion))
+				File.Delete(Expansion);
+			ResourcesFacade.Instance.Factory.CreateImporter("", "", "").Import(Platform.Android, folder, Expansion);
+			AndroidResourceBundle.Provider = new BranoniaGame.ObbRandomAccesResourceProvider(AndroidResourceBundle.Context);
 			var player = new BranoniaPlayer(RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device)), "Content");
 			player.Load();
 			return player;
 		}
 
-		private static void Write(ZipArchive archive, string name, object value)
+		private static void Write(string path, object value)
 		{
-			using (var stream = archive.CreateEntry(name).Open())
+			using (var stream = File.Create(path))
 				BranoniaSerializer.Instance.Serialize(value, stream);
 		}
 
@@ -116,6 +112,11 @@ namespace Branonia.Tests
 				Frames(player, 1);
 				System.Threading.Thread.Sleep(10);
 			}
+		}
+
+		public static BasicScene Scene(BranoniaPlayer player)
+		{
+			return player.Context.SceneManager.Scene;
 		}
 
 		public static void Touch(BranoniaPlayer player, float x, float y, MotionType state)

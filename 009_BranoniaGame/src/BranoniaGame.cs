@@ -70,7 +70,7 @@ namespace BranoniaGame
 
         protected override void Initialize()
         {
-            MG.ServiceContainer.Default.AddService<IGraphicsDeviceService>(new GraphicsDeviceService()
+            ServiceContainer.Default.AddService<IGraphicsDeviceService>(new GraphicsDeviceService()
             {
                 GraphicsDevice = _graphics.GraphicsDevice
             });
@@ -162,9 +162,9 @@ namespace BranoniaGame
             return;
 
             // Only the first touch point is used. With no touches the default location is Invalid,
-            // and it is still sent to the player as Ignore.
+            // and it is still sent to the player as None.
             var touch = TouchPanel.GetState().FirstOrDefault();
-            var state = MotionType.Ignore;
+            var state = MotionType.None;
             switch (touch.State)
             {
                 case TouchLocationState.Invalid:
@@ -173,10 +173,10 @@ namespace BranoniaGame
                     state = MotionType.Move;
                     break;
                 case TouchLocationState.Pressed:
-                    state = MotionType.Press;
+                    state = MotionType.Down;
                     break;
                 case TouchLocationState.Released:
-                    state = MotionType.Release;
+                    state = MotionType.Up;
                     break;
             }
             _player.Motion(new PointerMotionState()
@@ -187,7 +187,7 @@ namespace BranoniaGame
             });
 
             NoActionTime += (float)gameTime.ElapsedGameTime.TotalMilliseconds / 1000;
-            if (state != MotionType.Ignore)
+            if (state != MotionType.None)
                 NoActionTime = 0;
 
             // After 600 s (10 minutes) without a touch, NoAction fires on every update. Otherwise

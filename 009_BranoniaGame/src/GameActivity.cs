@@ -81,6 +81,8 @@ namespace BranoniaGame
             AndroidSoundEffectInstance.Context = activity;
             BranoniaContext.Context = activity;
             BranoniaContext.Platform = new PlatformAndroid();
+            Branonia.Framework.Resources.MG.Android.AndroidResourceBundle.Provider = _resourceProvider = new ObbRandomAccesResourceProvider(this);
+            Branonia.Framework.Resources.MG.Android.AndroidResourceBundle.Context = activity;
 
             // The game is kept in a static field, so a new activity instance replaces the previous
             // game.
@@ -206,7 +208,7 @@ namespace BranoniaGame
     {
         public EventHandler BackPressed { get; set; }
 
-        public Platform Platform { get { return Platform.Android; } }
+        public Branonia.Framework.Utilities.Platform Platform { get { return Branonia.Framework.Utilities.Platform.Android; } }
         public void OpenUrl(string url)
         {
             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));

@@ -6,6 +6,8 @@ namespace Android.Content
 {
 	public class Context
 	{
+		public const string PowerService = "power";
+
 		public AssetManager Assets
 		{
 			get { return new AssetManager(); }
@@ -23,7 +25,15 @@ namespace Android.Content
 
 		public Java.IO.File ExternalCacheDir
 		{
-			get { return new Java.IO.File(Device.Directory("storage", "Android", "data", "cache")); }
+			get { return new Java.IO.File(Device.Directory("storage", "Android", "data", PackageName, "cache")); }
+		}
+
+		/// <summary>
+		/// The only system service on the stand-in device is the power manager.
+		/// </summary>
+		public object GetSystemService(string name)
+		{
+			return name == PowerService ? new Android.OS.PowerManager() : null;
 		}
 	}
 }
