@@ -13,14 +13,16 @@ namespace Branonia.Tests
 {
 	/// <summary>
 	/// One run of the host on the sample content, with a scene timer that logs and a GUI timer
-	/// that opens a link and exits. The first tick pauses the activity, as Android does when the
-	/// app leaves the screen.
+	/// that opens a link and exits. The first tick resets the graphics device, then pauses the
+	/// activity, as Android does when the app leaves the screen.
 	/// </summary>
 	public class HostRun
 	{
 		public readonly GameActivity Activity = new GameActivity();
 
 		public readonly List<string> Log = new List<string>();
+
+		public bool SplashVisibleAfterReset = true;
 
 		public HostRun()
 		{
@@ -38,7 +40,11 @@ namespace Branonia.Tests
 			{
 				Log.Add(e.Value);
 				if (e.Value == "tick" && Log.Count(line => line == "tick") == 1)
+				{
+					Branonia.Framework.Rendering.MG.ServiceContainer.Default.GetService<Microsoft.Xna.Framework.Graphics.IGraphicsDeviceService>().GraphicsDevice.Reset();
+					SplashVisibleAfterReset = Activity.IsSplashVisible();
 					Activity.PerformPause();
+				}
 			};
 			Branonia.Framework.Utilities.Log.Instance.MessageHandler += pauseOnTick;
 			try
@@ -89,6 +95,13 @@ namespace Branonia.Tests
 		[Fact]
 		public void PauseStopsTheSceneWhileTheGuiGoesOn()
 		{
+			Assert.Single(_run.Log, line => line == "tick");
+		}
+
+		[Fact]
+		public void DeviceResetReloadsTheSceneBehindTheSplash()
+		{
+			Assert.False(_run.SplashVisibleAfterReset);
 			Assert.Single(_run.Log, line => line == "tick");
 		}
 	}
