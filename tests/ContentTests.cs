@@ -141,6 +141,11 @@ namespace Branonia.Tests
 				Play.Frames(player, 5);
 				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.Track);
 				Assert.Null(scenes.NextTrack);
+
+				// A stopped track plays again when asked for.
+				scenes.Package.ScriptFacade.Music.Stop(0);
+				scenes.Package.ScriptFacade.Music.Play("other", 0);
+				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.NextTrack);
 			});
 		}
 

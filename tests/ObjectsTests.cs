@@ -299,5 +299,70 @@ namespace Branonia.Tests
 
 			Assert.Equal(new[] { "scene back", "gui back" }, Play.Log);
 		}
+
+		[Fact]
+		public void HoverThenLeavingRunTheHoverThenTheEndHoverScript()
+		{
+			var package = Play.Package();
+			var button = Sprite(Menu(package).Layers[0], "button", 512, -384);
+			Sample.Script(button.Hover, "log.Message('hover');");
+			Sample.Script(button.EndHover, "log.Message('end hover');");
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				Play.Touch(player, 512, 384, MotionType.Hover);
+				Play.Touch(player, 100, 100, MotionType.Hover);
+				Play.Frames(player, 2);
+			});
+
+			Assert.Equal(new[] { "hover", "end hover" }, Play.Log);
+		}
+
+		[Fact]
+		public void BitmapFontTextBoundsAreAsWideAsTheLine()
+		{
+			Play.Reset();
+			var title = (TextItem)Sample.Build().FindSceneByName("sc_menu").FindObjectByName("title");
+
+			var size = title.GetFontString().Bounds.GetSize();
+
+			Assert.Equal(400, size.X);
+			Assert.Equal(32, size.Y);
+		}
+
+		[Fact]
+		public void EmitterSpawnsMovesFadesAndDrawsItsParticles()
+		{
+			var package = Play.Package();
+			var sparks = new ParticlesEmitter
+			{
+				Name = "sparks", ParticlesCount = 30, SizeXMin = 40, SizeXMax = 40, SizeYMin = 40, SizeYMax = 40,
+				VelocityXMin = 100, VelocityXMax = 100, VelocityYMin = 0, VelocityYMax = 0,
+				AccelerationXMin = 0, AccelerationXMax = 0, AccelerationYMin = 0, AccelerationYMax = 0,
+				LifeTimeMin = 1, LifeTimeMax = 1, StartAgeMin = 0, StartAgeMax = 0,
+			};
+			sparks.Transform.Position = new Vector(512, -384);
+			Menu(package).Layers[0].AddObject(sparks);
+
+			Gpu.Run(device =>
+			{
+				var player = Play.Start(device, package);
+				Play.Frames(player, 5);
+				var emitter = ((ParticlesEmitter)Play.Scene(player).FindObjectByName("sparks")).GetEmitter();
+				var before = emitter.Particles.Select(p => p.Position.X).ToArray();
+				Play.Frames(player, 4);
+
+				Assert.Equal(30, emitter.Particles.Count);
+				Assert.All(emitter.Particles.Select((p, i) => p.Position.X - before[i]), moved => Assert.Equal(20, moved, 1));
+				Assert.All(emitter.Particles, p => Assert.InRange(p.Color.A, 1, 254));
+
+				var pixels = Gpu.Draw(device, () => player.Draw(0, 256, 192), 256, 192);
+				var lit = Enumerable.Range(110, 40).Sum(x => Gpu.At(pixels, x, 96, 256).R);
+				Assert.True(lit > 0);
+				Assert.Equal(0, Gpu.At(pixels, 20, 20, 256).R);
+			});
+		}
 	}
 }

@@ -24,7 +24,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
 		public void RiseEndHover(Vector positionWindow,Vector positionScene, Vector positionObject)
 		{
-			Hover.Rise(this,positionWindow, positionScene, positionObject);
+			EndHover.Rise(this,positionWindow, positionScene, positionObject);
 			// The parent call runs after the local event, so handlers fire from the innermost
 			// control outward. A control with no VisualControl parent ends the chain.
 			var parentVisualControl = GetParent<VisualControl>();
@@ -46,7 +46,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
 		public void RiseHover(Vector positionWindow, Vector positionScene, Vector positionObject)
 		{
-			EndHover.Rise(this,positionWindow, positionScene, positionObject);
+			Hover.Rise(this,positionWindow, positionScene, positionObject);
 			var parentVisualControl = GetParent<VisualControl>();
 			if (parentVisualControl != null)
 			{

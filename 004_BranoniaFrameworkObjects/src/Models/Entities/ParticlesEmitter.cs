@@ -219,7 +219,8 @@ namespace Branonia.Framework.Objects.Models.Entities
             base.GotLayer();
 
             // The emitter is restarted and the object is registered for updates whenever it gets a
-            // layer, because Update is what keeps the emitter's color and count current.
+            // layer, because Update is what keeps the emitter's color and count current and steps
+            // its particles.
             _emitter.Start();
 
             Scene.AddUpdateObject(this);
@@ -254,9 +255,12 @@ namespace Branonia.Framework.Objects.Models.Entities
                 return;
 
             // Color and count are copied on every update, so a change to either property shows up
-            // on the next tick.
+            // on the next tick. The emitter then moves its particles on, and the change renders
+            // them again.
             _emitter.Color = Color;
             _emitter.Count = ParticlesCount;
+            _emitter.Update(time);
+            RiseChanged();
         }
 
         #endregion
@@ -403,8 +407,14 @@ namespace Branonia.Framework.Objects.Models.Entities
 
         public override void UpdateRender(Engine.Graphics.IRenderEngine renderEngine)
         {
-            // An empty batch is set, so this object adds no sprite geometry of its own.
-            SetSpriteBatchItems(new Engine.Graphics.GeometryTree.BatchItem[0]);
+            // The emitter's quads are local to the object, so the object's transform goes with
+            // them; the bounds are the particles' centres, moved by that transform.
+            var transform = GetFullTransform(true, false);
+            Tranfsorms = new[] { transform };
+            SetSpriteBatch(_emitter.RenderData, Image == null ? null : renderEngine.GetTexture(Image.ResourceFile, ActualScene is Scenes.SplashScene));
+            var min = Matrix.TransformOrtho(_emitter.Bounds.Min, transform);
+            var max = Matrix.TransformOrtho(_emitter.Bounds.Max, transform);
+            SetBounds((min + max) * 0.5f, (max - min).GetLength() * 0.5f);
         }
     }
 }

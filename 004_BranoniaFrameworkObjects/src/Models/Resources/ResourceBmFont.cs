@@ -320,7 +320,7 @@ namespace Branonia.Framework.Objects.Models.Resources
 
             ParseHtmlNode(htmlDoc.DocumentNode, args);
 
-            args.result.Bounds.Test(0f,args.lineWidth,0f);
+            args.result.Bounds.Test(args.lineWidth,0f,0f);
             
 
             foreach (var character in args.chars)

@@ -34,6 +34,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
         [Browsable(true)]
         public void Stop(float fadetime)
         {
+            _soundTrack = null;
             ScriptFacade.Package.SoundPlayer.Stop(fadetime);
         }
     }
