@@ -364,5 +364,40 @@ namespace Branonia.Tests
 				Assert.Equal(0, Gpu.At(pixels, 20, 20, 256).R);
 			});
 		}
+
+		private class GridContext : System.ComponentModel.ITypeDescriptorContext
+		{
+			public object Instance { get; set; }
+			public System.ComponentModel.IContainer Container { get { return null; } }
+			public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get { return null; } }
+			public void OnComponentChanged() { }
+			public bool OnComponentChanging() { return true; }
+			public object GetService(System.Type serviceType) { return null; }
+		}
+
+		[Fact]
+		public void EditorSurfaceHandsEditsAndExitToTheHostsHooks()
+		{
+			var transform = new ObjectTransform();
+			var editor = (System.Drawing.Design.UITypeEditor)System.ComponentModel.TypeDescriptor.GetEditor(transform, typeof(System.Drawing.Design.UITypeEditor));
+			Assert.IsType<Branonia.Framework.Objects.Models.Editors.ConverterTransform>(System.ComponentModel.TypeDescriptor.GetConverter(transform));
+			Assert.Equal(System.Drawing.Design.UITypeEditorEditStyle.Modal, editor.GetEditStyle(null));
+			Assert.Same(transform, editor.EditValue(new GridContext { Instance = "owner" }, null, transform));
+
+			Branonia.Framework.Objects.Models.Editors.EditorTransform.Edit = (instance, value) => "edited for " + instance;
+			var exits = 0;
+			EditorPlatform.OnExit = (sender, e) => exits++;
+			try
+			{
+				Assert.Equal("edited for owner", editor.EditValue(new GridContext { Instance = "owner" }, null, transform));
+				new EditorPlatform().Exit();
+				Assert.Equal(1, exits);
+			}
+			finally
+			{
+				Branonia.Framework.Objects.Models.Editors.EditorTransform.Edit = null;
+				EditorPlatform.OnExit = null;
+			}
+		}
 	}
 }
