@@ -411,7 +411,9 @@ namespace Branonia.Framework.Objects.Models.Entities
             // them; the bounds are the particles' centres, moved by that transform.
             var transform = GetFullTransform(true, false);
             Tranfsorms = new[] { transform };
-            SetSpriteBatch(_emitter.RenderData, Image == null ? null : renderEngine.GetTexture(Image.ResourceFile, ActualScene is Scenes.SplashScene));
+            SetSpriteBatchedVertices(_emitter.RenderData);
+            SetSpriteBatchedTexture(Image == null ? null : renderEngine.GetTexture(Image.ResourceFile, ActualScene is Scenes.SplashScene));
+            UpdateRenderQueue();
             var min = Matrix.TransformOrtho(_emitter.Bounds.Min, transform);
             var max = Matrix.TransformOrtho(_emitter.Bounds.Max, transform);
             SetBounds((min + max) * 0.5f, (max - min).GetLength() * 0.5f);
