@@ -1,7 +1,7 @@
 // Makes the sample expansion file that ships beside the host, with the project's own model
-// classes, serializer and importer: a package whose "sc_menu" scene has a sprite, a bitmap-font
-// text and a button whose Up script plays a sound and logs a line. The art is a blank white
-// placeholder and the sound is silent.
+// classes, serializer and importer: a package whose "sc_menu" scene has a sprite that can be
+// dragged, a bitmap-font text and a button whose Up script plays a sound and logs a line. The art
+// is a blank white placeholder and the sound is silent.
 //   dotnet run --project stubs/SampleContent -- <expansion file to write>
 using System;
 using System.IO;
@@ -60,7 +60,7 @@ namespace SampleContent
             menu.Loaded = Script(new Event(), "log.Message('sc_menu loaded');");
             var layer = menu.Layers[0];
 
-            var logo = new SpriteItem(layer, "logo", blank, new ObjectTransform());
+            var logo = new SpriteItem(layer, "logo", blank, new ObjectTransform()) { UserInteractions = true, Draggable = true };
             logo.Transform.Position = new Vector(512, -150);
             layer.AddObject(logo);
 

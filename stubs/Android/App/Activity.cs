@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Android.Views;
+using Microsoft.Xna.Framework;
 
 namespace Android.App
 {
@@ -79,8 +80,7 @@ namespace Android.App
 		public bool MoveTaskToBack(bool nonRoot)
 		{
 			IsTaskInBack = true;
-			var game = typeof(Microsoft.Xna.Framework.Game).GetProperty("Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-			((Microsoft.Xna.Framework.Game)game.GetValue(null)).Exit();
+			Game.Running.Exit();
 			return true;
 		}
 	}

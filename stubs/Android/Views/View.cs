@@ -2,6 +2,7 @@
 // MonoGame window, which stands as the game's view.
 using System.Collections.Generic;
 using Android.Content;
+using Microsoft.Xna.Framework;
 
 namespace Android.Views
 {
@@ -28,11 +29,12 @@ namespace Android.Views
 		}
 
 		/// <summary>
-		/// The game's window as the view it draws in; the mouse stands in for the finger on it.
+		/// The game's window as the view it draws in, over the touch screen (see TouchScreen.cs).
 		/// </summary>
 		public static implicit operator View(Microsoft.Xna.Framework.GameWindow window)
 		{
-			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+			var game = Game.Running;
+			game.Components.Add(new TouchScreen(game));
 			return new View(null);
 		}
 	}
