@@ -383,6 +383,8 @@ namespace Branonia.Tests
 			Assert.IsType<Branonia.Framework.Objects.Models.Editors.ConverterTransform>(System.ComponentModel.TypeDescriptor.GetConverter(transform));
 			Assert.Equal(System.Drawing.Design.UITypeEditorEditStyle.Modal, editor.GetEditStyle(null));
 			Assert.Same(transform, editor.EditValue(new GridContext { Instance = "owner" }, null, transform));
+			var receiverName = System.ComponentModel.TypeDescriptor.GetProperties(typeof(Branonia.Framework.Objects.Models.Abstracts.DragReceiver))["ObjectName"].Converter;
+			Assert.Equal("target", receiverName.ConvertFrom("target"));
 
 			Branonia.Framework.Objects.Models.Editors.EditorTransform.Edit = (instance, value) => "edited for " + instance;
 			var exits = 0;

@@ -99,10 +99,9 @@ namespace BranoniaGame
             _frame.AddView(_splash);
 
             SetContentView(_frame);
-            _game.Run();
 
             var pm = (PowerManager)GetSystemService(PowerService);
-            // The wake lock is created after Run. Lock and UnLock use it, so they must not be
+            // The wake lock is created before Run. Lock and UnLock use it, so they must not be
             // reached before this line.
             _wakeLock = pm.NewWakeLock(WakeLockFlags.ScreenBright, "BRANONIA_WAKE_LOCK");
             // The game raises these events on every update. The flag check lets only real state
@@ -121,6 +120,7 @@ namespace BranoniaGame
                     Lock();
                 }
             };
+            _game.Run();
         }
 
         private bool _isSplashVisible;

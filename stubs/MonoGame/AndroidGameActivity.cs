@@ -21,7 +21,7 @@ namespace Microsoft.Xna.Framework
 				set { _activity = value; }
 			}
 
-			internal static Game Running
+			public static Game Running
 			{
 				get { return (Game)typeof(Game).GetProperty("Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null); }
 			}

@@ -55,9 +55,17 @@ namespace Android.App
 			OnPause();
 		}
 
+		/// <summary>
+		/// Raised when the activity sets its content view (Android's onContentChanged), for the
+		/// host.
+		/// </summary>
+		public event Action ContentChanged;
+
 		public void SetContentView(View view)
 		{
 			ContentView = view;
+			if (ContentChanged != null)
+				ContentChanged();
 		}
 
 		/// <summary>

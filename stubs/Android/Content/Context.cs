@@ -28,12 +28,14 @@ namespace Android.Content
 			get { return new Java.IO.File(Device.Directory("storage", "Android", "data", PackageName, "cache")); }
 		}
 
+		private readonly Android.OS.PowerManager _powerManager = new Android.OS.PowerManager();
+
 		/// <summary>
 		/// The only system service on the stand-in device is the power manager.
 		/// </summary>
 		public object GetSystemService(string name)
 		{
-			return name == PowerService ? new Android.OS.PowerManager() : null;
+			return name == PowerService ? _powerManager : null;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Part of the Android stand-in: the storage paths, the UI thread's handler and the power manager
 // of the stand-in device.
 using System;
+using System.Collections.Generic;
 
 namespace Android.OS
 {
@@ -24,9 +25,15 @@ namespace Android.OS
 
 	public class PowerManager
 	{
+		/// <summary>
+		/// The wake locks made through this manager.
+		/// </summary>
+		public readonly List<WakeLock> WakeLocks = new List<WakeLock>();
+
 		public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag)
 		{
-			return new WakeLock();
+			WakeLocks.Add(new WakeLock());
+			return WakeLocks[WakeLocks.Count - 1];
 		}
 
 		/// <summary>
