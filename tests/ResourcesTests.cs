@@ -42,7 +42,7 @@ namespace Branonia.Tests
 				var pixels = new Color[8];
 				texture.Texture.GetData(pixels);
 				Assert.Equal(new Color(100, 50, 25, 128), pixels[0]);
-				Assert.Equal(new Color(0, 0, 254, 255), pixels[2]);
+				Assert.Equal(new Color(0, 0, 255, 255), pixels[2]);
 				Assert.Equal(new Color(0, 0, 0, 0), pixels[3]);
 				Assert.Equal(new Color(0, 0, 0, 0), pixels[6]);
 

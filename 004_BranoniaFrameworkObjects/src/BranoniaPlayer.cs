@@ -53,7 +53,7 @@ namespace Branonia.Framework.Objects
 				if (package == null)
 					return;
 				package.PlayMode = true;
-				package.CurrentScene = package.Scenes.FirstOrDefault(s => s.Name == "sc_32") ?? package.CurrentScene;
+				package.CurrentScene = package.Scenes.FirstOrDefault(s => s.Name == "sc_menu") ?? package.CurrentScene;
 				
 				_preloadedPackage = package;
 			}

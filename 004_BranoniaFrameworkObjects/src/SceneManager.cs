@@ -537,6 +537,7 @@ namespace Branonia.Framework.Objects
             TrackTime += timeDelta;
             if(TrackTime > TrackFade)
             {
+                Track.Stop();
                 Track = NextTrack;
                 Track.Play();
                 Track.SetVolume(1f);
@@ -964,14 +965,14 @@ namespace Branonia.Framework.Objects
                 _lastHovered = list;
             }
             // Move-end is sent on both Move and Up, so lifting a finger ends moves on all tracked
-            // controls. This is gated on EndHover being set, not on a move handler.
+            // controls that have an EndMove handler.
             if (type == MotionType.Move || type == MotionType.Up)
             {
                 foreach (var control in _lastMoved)
                 {
                     if (!moveList.Contains(control))
                     {
-                        if (control.EndHover != null)
+                        if (control.EndMove != null)
                         {
                             var relativePoint = currentPoint * control.Transform.ToMatrix().Inverse();
                             control.RiseEndMove(positionWindow, currentPoint, relativePoint);

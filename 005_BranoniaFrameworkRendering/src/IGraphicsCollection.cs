@@ -19,16 +19,20 @@ namespace Branonia.Framework.Rendering
 
         public TValue GetObject(Func<TValue> constructor)
         {
-            // The pop is not under the lock, although ReturnValue pushes under it.
-            if (_pool.Count > 0)
+            // The pop is under the lock, as ReturnValue's push is. The counters are shared by
+            // every pool of the dictionary, so they change atomically.
+            lock (_lock)
             {
-                // Count tracks idle objects across all pools; ConstructedCount tracks objects ever
-                // built.
-                _dictionary.Count--;
-                return _pool.Pop();
+                if (_pool.Count > 0)
+                {
+                    // Count tracks idle objects across all pools; ConstructedCount tracks objects
+                    // ever built.
+                    System.Threading.Interlocked.Decrement(ref _dictionary.Count);
+                    return _pool.Pop();
+                }
             }
 
-            _dictionary.ConstructedCount++;
+            System.Threading.Interlocked.Increment(ref _dictionary.ConstructedCount);
 
             return constructor();
         }
@@ -37,7 +41,7 @@ namespace Branonia.Framework.Rendering
         {
             lock (_lock)
             {
-                _dictionary.Count++;
+                System.Threading.Interlocked.Increment(ref _dictionary.Count);
                 _pool.Push(value);
             }
         }

@@ -8,6 +8,8 @@ namespace Branonia.Framework.Rendering
 
         IEffect CreateSolidEffect(IRenderDriver renderDriver);
 
+        IEffect CreateTextureEffect(IRenderDriver renderDriver, ITexture texture);
+
         ISpriteBatchEffect CreateSpriteBatchEffect(IRenderDriver renderDriver);
 
         ISpriteBatchVertexBuffer CreateSpriteBatchVertexBuffer(IRenderDriver renderDriver, int count);

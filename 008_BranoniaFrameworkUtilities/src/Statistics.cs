@@ -140,12 +140,13 @@ namespace Branonia.Framework.Utilities
         }
 
         /// <summary>
-        /// Start clears the name stack and the totals, but not the time stack. So a Push left open
-        /// from a previous frame leaves a stale tick underneath.
+        /// Start clears the name and time stacks and the totals, so a Push left open from a
+        /// previous frame is dropped.
         /// </summary>
         public void Start()
         {
             _stack.Clear();
+            _time.Clear();
             MethodsInfo.Clear();
         }
 

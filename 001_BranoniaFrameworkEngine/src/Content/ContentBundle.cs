@@ -227,9 +227,11 @@ namespace Branonia.Framework.Engine.Content
                     soundEffect.Value.ReleaseResources();
                 }
             }
-            // Textures are dropped whatever their Releasable flag; sound tracks stay cached.
+            // Unreleasable textures stay unless all is set; sound tracks stay cached.
             foreach (var texture in _texturesCache.ToArray())
             {
+                if (!all && !texture.Value.Releasable)
+                    continue;
                 texture.Value.RenderTexture.ReleaseRenderResources();
                 _texturesCache.Remove(texture.Key);
             }

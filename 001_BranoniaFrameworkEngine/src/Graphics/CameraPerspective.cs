@@ -115,9 +115,9 @@ namespace Branonia.Framework.Engine.Graphics
 
         private Matrix GetProjection()
         {
-            float fovTan = MathF.Tan(Fov / 2);
-            // Scales X by the height-to-width ratio; with a 480 by 800 viewport and fovTan 1 this
-            // is 0.6.
+            // The scale is the reciprocal of tan(Fov/2): a narrower Fov zooms in. X is also scaled
+            // by the height-to-width ratio; with a 480 by 800 viewport and fovTan 1 this is 0.6.
+            float fovTan = 1 / MathF.Tan(Fov / 2);
             float xScale = (fovTan * ViewPortHeight) / ViewPortWidth;
             float f = fovTan;
 

@@ -55,9 +55,12 @@ namespace Branonia.Framework.Engine.Graphics
 
         public void DrawTriangles(RenderVertex[] vertices,  ushort[] indicies, Texture texture)
         {
-            // With UseFirstZ, only the first vertex's position updates Z.
+            // With UseFirstZ, only the first vertex's position updates Z; otherwise every vertex does.
             if (UseFirstZ)
                 TestZ(vertices[0].Position);
+            else
+                foreach (var vertex in vertices)
+                    TestZ(vertex.Position);
             _graphicsObjects.Add(new TrianglesBuffer(_graphicsManager, vertices, indicies, texture, HighlightLevel, Color));
         }
 
@@ -84,7 +87,7 @@ namespace Branonia.Framework.Engine.Graphics
         private void TestZ(Vector[] points)
         {
             if (UseFirstZ) TestZ(points[0]);
-            foreach (var point in points)
+            else foreach (var point in points)
                 TestZ(point);
         }
 

@@ -53,6 +53,17 @@ namespace Branonia.Framework.Engine.Graphics
 
         public IEffect Solid;
         public ISpriteBatchEffect SpriteBatch;
+
+        /// <summary>
+        /// The effect that draws with the texture, made once for each texture; Solid when there is
+        /// no texture.
+        /// </summary>
+        public IEffect GetEffect(Texture texture)
+        {
+            if (texture == null)
+                return Solid;
+            return texture.Effect ?? (texture.Effect = RenderingFacade.Instance.Factory.CreateTextureEffect(_driver, texture.RenderTexture));
+        }
         public List<Matrix> Transforms = new List<Matrix>();
 
 

@@ -12,14 +12,14 @@ namespace Branonia.Framework.Engine.Graphics
         protected RenderPrimitiveType PrimitiveType;
 
         /// <summary>
-        /// Forces the effect colour to white before and after drawing and resets the highlight, so
-        /// shared effects are left in a known state.
+        /// Draws with the object's colour, then sets the effect colour back to white and resets the
+        /// highlight, so shared effects are left in a known state.
         /// </summary>
         public void Render(GraphicsManager manager, IRenderDriver driver)
         {
             IEffect effect = Effect ?? manager.Solid;
             effect.HighlightLevel = HighlightLevel;
-            effect.Color = uint.MaxValue;
+            effect.Color = Color.Value;
             driver.Effect = effect;
             driver.VerextBuffer = VertexBuffer;
             driver.Render(PrimitiveType, 0);

@@ -101,9 +101,10 @@ namespace Branonia.Framework.Engine.Graphics
 			VertexBuffer = RenderingFacade.Instance.Factory.CreateVertexBuffer(
 				graphicsManager.Driver, vertices, indicies, true);
 
-			// Set after the buffer is built. Because this setter clears Effect, the highlight
-			// below is applied only if something else sets Effect again.
+			// Set after the buffer is built. This setter clears Effect, so the texture's effect is
+			// chosen after it.
 			Texture = texture;
+			Effect = graphicsManager.GetEffect(texture);
 
 			if (Effect != null)
 			{

@@ -6,6 +6,11 @@ namespace Branonia.Framework.Engine.Graphics
     public class Texture
     {
         internal ITexture RenderTexture;
+
+        /// <summary>
+        /// The effect that draws with this texture, made by GraphicsManager.GetEffect on first use.
+        /// </summary>
+        internal IEffect Effect;
         
         public bool Releasable = true;
 

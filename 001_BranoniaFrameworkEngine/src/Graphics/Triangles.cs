@@ -37,7 +37,7 @@ namespace Branonia.Framework.Engine.Graphics
             {
                 vertices[i] = new RenderVertex(points[i], color.Value, textureCoords[i].X, textureCoords[i].Y);
             }
-            Effect = graphicsManager.Solid;
+            Effect = graphicsManager.GetEffect(texture);
             PrimitiveType = RenderPrimitiveType.TriangleList;
             VertexBuffer = RenderingFacade.Instance.Factory.CreateVertexBuffer(graphicsManager.Driver, vertices, indexes, true);
         }
@@ -70,7 +70,7 @@ namespace Branonia.Framework.Engine.Graphics
             {
                 vertices[i] = new RenderVertex(points[i] * transform, color.Value, textureCoords[i].X, textureCoords[i].Y);
             }
-            Effect = graphicsManager.Solid;
+            Effect = graphicsManager.GetEffect(texture);
             PrimitiveType = RenderPrimitiveType.TriangleList;
             VertexBuffer = RenderingFacade.Instance.Factory.CreateVertexBuffer(graphicsManager.Driver, vertices, indexes, true);
         }

@@ -55,11 +55,15 @@ namespace Branonia.Framework.Engine.Serilization
 
         public string GetTypeName(Type type)
         {
+            if (type != null && _typeToTypeName.ContainsKey(type))
+                return _typeToTypeName[type];
             return Factory.GetTypeName(type);
         }
 
         public Type GetTypeValue(string name)
         {
+            if (name != null && _typeNameToType.ContainsKey(name))
+                return _typeNameToType[name];
             return Factory.GetTypeValue(name);
         }
 
@@ -302,9 +306,12 @@ namespace Branonia.Framework.Engine.Serilization
                 }
 
                 var fullTypeName = GenerateTypeName(indexer.Type);
+                // Types with no parameterless constructor, such as string and arrays, are made by
+                // the serializer itself, so their constructor returns null.
+                var constructor = indexer.Type.IsValueType || indexer.Type.GetConstructor(Type.EmptyTypes) != null ? "new " + fullTypeName + "()" : "null";
 
                 types +=
-                    "                    new Instantiator(\"" + fullTypeName + "\", typeof(" + fullTypeName + "), () => new " + fullTypeName + "()),\n";
+                    "                    new Instantiator(\"" + fullTypeName + "\", typeof(" + fullTypeName + "), () => " + constructor + "),\n";
             }
 
             var result =
@@ -493,9 +500,15 @@ namespace Branonia.Framework.Engine.Serilization
                     Type type = GetTypeValue(name);
                     if (type == null)
                     {
-                        // A type name the factory does not know leaves a null slot in readTypes.
-                        // Members and objects of that type are then skipped, but their fields and
-                        // counts have already been read, so the stream stays aligned.
+                        // A type name the factory does not know gets a slot with no Type that keeps
+                        // the members read for it. Members and objects of that type are then read
+                        // past and dropped, so the stream stays aligned.
+                        readTypes[i] = new TypeIndexer(typeof(object), typeIndex, new TypeInfo(properties, new PropertyInfo[0], fields, new FieldInfo[0]) {HasId = hasId})
+                        {
+                            Type = null,
+                            IsArray = isArray,
+                            IsValueType = isValueType
+                        };
                         continue;
                     }
 
@@ -562,7 +575,7 @@ namespace Branonia.Framework.Engine.Serilization
                     {
                         continue;
                     }
-                    object obj = Factory.Instanciate(typeNode.Type);
+                    object obj = typeNode.Type == null ? null : Factory.Instanciate(typeNode.Type);
                     readObjects[i] = new ObjectIndexer(obj, index) { TypeIndex = typeIndex };
                     objectMap.Add(id, readObjects[i]);
                 }
@@ -674,7 +687,9 @@ namespace Branonia.Framework.Engine.Serilization
 
         private string GenerateId()
         {
-            string result = string.Format("{0}", _unnamedObjectsCounter);
+            // A new Guid, as the model gives its objects, so it can't repeat an Id that an earlier
+            // run generated.
+            string result = string.Format("{0}", Guid.NewGuid());
             _unnamedObjectsCounter++;
             return result;
         }
@@ -690,10 +705,9 @@ namespace Branonia.Framework.Engine.Serilization
 
             if (type.IsArray)
             {
-                // Only arrays of reference elements match object[], so objects inside value-type
-                // arrays are never indexed. Array covariance lets, for example, a string[]
-                // through.
-                var objects = o as object[];
+                // Every element is visited, so the element types of value-type arrays are in the
+                // type map too.
+                var objects = o as Array;
                 if (objects != null)
                     foreach (object t in objects)
                         FillObjectsMap(t, objectsMap);
@@ -725,10 +739,8 @@ namespace Branonia.Framework.Engine.Serilization
                 if (info.Id != null)
                 {
                     string id = (string) info.Id.GetValue(o);
-                    // An empty Id is replaced by a counter value and written back into the live
-                    // object, so serializing mutates the caller's graph. The counter belongs to
-                    // this serializer instance and keeps rising across calls, for example "1",
-                    // "2", and so on.
+                    // An empty Id is replaced by a generated one and written back into the live
+                    // object, so serializing mutates the caller's graph.
                     if (string.IsNullOrEmpty(id))
                     {
                         id = GenerateId();
@@ -779,9 +791,10 @@ namespace Branonia.Framework.Engine.Serilization
             Type type = value.GetType();
             if (type.IsEnum)
             {
-                // An enum becomes a single byte via Convert.ToByte, so a value outside 0 to 255
-                // throws OverflowException. BytesToStruct reads it back from buffer[0].
-                return new[] {Convert.ToByte(value)};
+                // An enum from 0 to 255 becomes a single byte; any other value takes eight.
+                // BytesToStruct tells the two apart by the length.
+                long number = Convert.ToInt64(value);
+                return number >= 0 && number <= 255 ? new[] {(byte) number} : BitConverter.GetBytes(number);
             }
 
             // Other value types are copied with the marshaller's layout, so Marshal.SizeOf decides
@@ -801,7 +814,7 @@ namespace Branonia.Framework.Engine.Serilization
         {
             if (type.IsEnum)
             {
-                return Enum.ToObject(type, buffer[0]);
+                return Enum.ToObject(type, buffer.Length == 1 ? buffer[0] : BitConverter.ToInt64(buffer, 0));
             }
 
             // The unmanaged buffer is freed at the end. An exception from PtrToStructure would
@@ -880,7 +893,7 @@ namespace Branonia.Framework.Engine.Serilization
 
             if (type.IsArray)
             {
-                var objects = value as object[];
+                var objects = value as Array;
                 if (objects != null)
                 {
                     writer.Write((ulong) objects.Length);
@@ -981,7 +994,7 @@ namespace Branonia.Framework.Engine.Serilization
 
             if (type.IsArray)
             {
-                var objects = value as object[];
+                var objects = value as Array;
                 if (objects != null)
                 {
                     writer.Write((ulong) objects.Length);
@@ -1070,14 +1083,9 @@ namespace Branonia.Framework.Engine.Serilization
 
         private void ReadObjectProperties(object o, IBranoniaReader reader, TypeIndexer[] types, ObjectIndexer[] objects, TypeIndexer typeIndexer, bool generateNewIds)
         {
-            if (o == null)
-            {
-                return;
-            }
-
             // Values are read in the member order stored in the stream, not the current class
             // order. Every recorded member must be consumed, even when it can no longer be
-            // assigned.
+            // assigned or there is no object to assign it to.
             foreach (LocalPropertyInfo info in typeIndexer.TypeInfo.LocalProperties)
             {
                 object obj = ReadSubObject(reader, types, objects, generateNewIds);
@@ -1122,23 +1130,23 @@ namespace Branonia.Framework.Engine.Serilization
                 ulong length = reader.ReadUInt64();
 
                 // The array length is read as ulong but cast to int for construction. Elements are
-                // stored only when the array is object-compatible, and the children are read
-                // either way to keep the stream aligned.
-                object obj = Activator.CreateInstance(indexer.Type, new object[] {( int) length});
-                var objects2 = obj as object[];
+                // stored only when the array could be made, and the children are read either way
+                // to keep the stream aligned.
+                object obj = indexer.Type == null ? null : Activator.CreateInstance(indexer.Type, new object[] {( int) length});
+                var objects2 = obj as Array;
 
                 for (ulong i = 0; i < length; i++)
                 {
                     object child = ReadSubObject(reader, types, objects, generateNewIds);
                     if (objects2 != null)
-                        objects2[i] = child;
+                        objects2.SetValue(child, (long) i);
                 }
 
                 return objects2;
             }
 
             {
-                Type[] interfaces = indexer.Type.GetInterfaces();
+                Type[] interfaces = indexer.Type == null ? new Type[0] : indexer.Type.GetInterfaces();
 
                 if (interfaces.Contains(typeof (IList)))
                 {
@@ -1196,9 +1204,9 @@ namespace Branonia.Framework.Engine.Serilization
                 int length = reader.ReadInt32();
                 byte[] buffer = reader.ReadBytes(length);
 
-                // The type table may call a type a value type while the local type is not one. In
-                // that case the bytes are consumed and null is returned.
-                if (!indexer.Type.IsValueType)
+                // The type table may call a type a value type while the local type is unknown or
+                // not one. In that case the bytes are consumed and null is returned.
+                if (indexer.Type == null || !indexer.Type.IsValueType)
                 {
                     return null;
                 }
@@ -1215,7 +1223,7 @@ namespace Branonia.Framework.Engine.Serilization
                 return objects[index].Value;
             }
 
-            object result2 = Factory.Instanciate(indexer.Type);
+            object result2 = indexer.Type == null ? null : Factory.Instanciate(indexer.Type);
 
             ReadObjectProperties(result2, reader, types, objects, indexer, generateNewIds);
 
@@ -1237,13 +1245,13 @@ namespace Branonia.Framework.Engine.Serilization
                 ulong length = reader.ReadUInt64();
 
                 object obj = Activator.CreateInstance(type, new object[] { (int) length });
-                var objects = obj as object[];
+                var objects = obj as Array;
 
                 for (ulong i = 0; i < length; i++)
                 {
                     object child = ReadSubObjectLite(reader, objectsSource);
                     if (objects != null)
-                        objects[i] = child;
+                        objects.SetValue(child, (long) i);
                 }
 
                 return objects;

@@ -108,10 +108,10 @@ namespace Branonia.Framework.Engine.Serilization
         {
             try
             {
-                // The four maps are filled in this order. A duplicate name or type throws part way
-                // through, and the exception is swallowed, so earlier maps may keep the new entry
-                // while later ones keep the old one. A null name or type also throws and is
-                // ignored.
+                // A name or type already registered is ignored as a whole, so the four maps stay in
+                // step. A null name or type throws here and is ignored too.
+                if (_nameToType.ContainsKey(typeName) || _typeToName.ContainsKey(type))
+                    return;
                 _nameToType.Add(typeName, type);
                 _nameToConstructor.Add(typeName, constructor);
                 _typeToName.Add(type, typeName);

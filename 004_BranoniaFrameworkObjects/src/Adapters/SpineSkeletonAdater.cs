@@ -219,7 +219,7 @@ namespace Branonia.Framework.Objects.Adapters
         {
             _skeletonAdater.LastAnimation = this;
 
-            if (MathF.Equal(LastTime, Duration) && !Circled) _skeletonAdater.LastAnimation = null;
+            if (MathF.Equal(PrevTime, Duration) && !Circled) _skeletonAdater.LastAnimation = null;
 
             // LastTime takes the last applied time so the next clip can continue this one while
             // blending.

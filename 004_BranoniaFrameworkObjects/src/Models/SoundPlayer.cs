@@ -7,7 +7,7 @@ namespace Branonia.Framework.Objects.Models {
     public class SoundPlayerDelegate {
         /// <summary>
         /// SoundPlayer itself raises neither Pause nor Resume. Pausing and resuming the track go
-        /// through PauseSoundTrack and PlaySoundTrack.
+        /// through PauseSoundTrack and ResumeSoundTrack.
         /// </summary>
         public EventHandler Pause;
         public EventHandler Resume;
@@ -90,8 +90,8 @@ namespace Branonia.Framework.Objects.Models {
 
         [Browsable(true)]
         public void Resume() {
-            if (Delegate.PlaySoundTrack != null) {
-                Delegate.PlaySoundTrack(this, new SoundTrackArgs(_soundTrack, 0));
+            if (Delegate.ResumeSoundTrack != null) {
+                Delegate.ResumeSoundTrack(this, new SoundTrackArgs(_soundTrack, 0));
             }
         }
 

@@ -53,5 +53,21 @@ namespace Branonia.Framework.Rendering.MG
         /// Stored only; BasicEffect has no highlight parameter to forward it to.
         /// </summary>
         public override float HighlightLevel { get; set; }
+
+        /// <summary>
+        /// Tints the vertex colours. The low byte is red and the high byte alpha, and RGB is
+        /// premultiplied by alpha, as in the custom effect.
+        /// </summary>
+        public override uint Color
+        {
+            get => base.Color;
+            set
+            {
+                base.Color = value;
+                var alpha = (value >> 24) / 255f;
+                _effect.DiffuseColor = new Vector3((value & 0xff) * alpha / 255f, ((value >> 8) & 0xff) * alpha / 255f, ((value >> 16) & 0xff) * alpha / 255f);
+                _effect.Alpha = alpha;
+            }
+        }
     }
 }

@@ -145,9 +145,11 @@ namespace Branonia.Framework.Rendering.MG
             if (_effect == null)
                 return;
 
-            // Only the stored world matrix is applied; the modelview argument is not used, and the
-            // projection stays as the effect last had it.
+            // The modelview argument becomes the driver's world matrix, and the driver's projection
+            // goes to the effect with it.
+            _modelViewTransform = modelview;
             _effect.SetWorldMatrix(_modelViewTransform);
+            _effect.SetProjectionMatrix(_projectionTransform);
 
             if (_effect.MultiPath())
                 return;
@@ -196,11 +198,10 @@ namespace Branonia.Framework.Rendering.MG
         /// <param name="depth">Depth.</param>
         public void Clear(uint color, float depth)
         {
-            // Counters are zeroed before Finish, so the statistics published by that call read
-            // zero for this frame.
+            // Finish publishes the counts since the last frame, then they are zeroed for this one.
+            Finish();
             RenderCount = 0;
             EffectsSetCount = 0;
-            Finish();
             ClearInternal(color, depth);
             // Sets the first eight sampler slots to clamped, linear sampling at the start of
             // every frame. The device's states can't be changed, so a state is assigned.
@@ -233,6 +234,9 @@ namespace Branonia.Framework.Rendering.MG
             }
             else
             {
+                // The pass is applied again, so colour or highlight set since the effect was set
+                // reach this draw.
+                _effect.Set(this);
                 // Assumes a vertex buffer is bound; with none, _verextBuffer is null and this
                 // throws.
                 switch (primitiveType)

@@ -37,9 +37,9 @@ namespace Branonia.Framework.Rendering.MG
             if (!(renderDriver is MonoGameRenderDriver driver))
                 throw new ArgumentException("Argument type must be MonoGameRenderDriver", nameof(renderDriver));
 
-            // The texture's scale factors are passed to the shader as textureXScale and
-            // textureYScale.
-            return new MonoGameCustomEffect(driver.GraphicsDevice, monoGameTexture.Texture, monoGameTexture.XScale, monoGameTexture.YScale);
+            // A textured, vertex-coloured BasicEffect, as for the solid effect: the custom shader,
+            // which also takes the texture's scale factors, can't be built here.
+            return new MonoGameEffect(driver.GraphicsDevice, monoGameTexture.Texture);
         }
 
         public IEffect CreateSolidEffect(IRenderDriver renderDriver)

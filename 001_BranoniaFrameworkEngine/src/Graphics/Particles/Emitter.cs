@@ -133,11 +133,12 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		}
 
 		/// <summary>
-		/// The returned state stays executing until the last particle dies during Update.
+		/// The returned state stays executing until the last particle dies during Update; on an
+		/// emitter that is not running, it is done at once.
 		/// </summary>
 		public ScriptCommandState Stop()
 		{
-			_stopState.IsExecuting = true;
+			_stopState.IsExecuting = !_stoped;
 			return _stopState;
 		}
 

@@ -40,7 +40,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
         public ObjectComponent AddComponent(Type type, string name)
         {
 
-            if (!type.IsSubclassOf(typeof(ObjectComponent))) return null;
+            if (!type.IsSubclassOf(typeof(ObjectComponent)) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
 
             ObjectComponent component = Activator.CreateInstance(type) as ObjectComponent;
             if (component == null) return null;

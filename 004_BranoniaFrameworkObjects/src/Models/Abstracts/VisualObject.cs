@@ -261,8 +261,8 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
         /// <summary>
         /// When the object is in a scene, the transform-changed handling is deferred to a one-time
-        /// scene action; without a scene it runs at once. ApplyTransformChanged reads Package,
-        /// which is null when there is no scene.
+        /// scene action; without a scene it runs at once, and raises no event while there is no
+        /// package.
         /// </summary>
         public void RiseTransformChanged()
         {
@@ -288,7 +288,8 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
         public virtual void ApplyTransformChanged()
         {
-            Package.Delegate.GetDelegate(GetType()).RiseTransformChanged(Package, this);
+            if (Package != null)
+                Package.Delegate.GetDelegate(GetType()).RiseTransformChanged(Package, this);
 
             if (IsInteractive)
                 UpdateCollider();

@@ -211,8 +211,13 @@ namespace Branonia.Framework.Objects.Models.Entities
                 return;
             }
 
-            // An empty layout leaves the previous batch and bounds in place.
-            if (fs.Chars.Count == 0) return;
+            // An empty layout replaces the previous batch with an empty one, with no bounds.
+            if (fs.Chars.Count == 0)
+            {
+                SetSpriteBatchItems(new[] { new Engine.Graphics.GeometryTree.BatchItem() });
+                SetSpriteBatch(new SpriteBatchedVertex[0], null);
+                return;
+            }
 
             // Every glyph is drawn with the texture of the first character, so all glyphs must
             // come from one page image.

@@ -27,6 +27,9 @@ namespace Branonia.Framework.Objects.Models.Resources
 
         public override Resource FindResourceByFileName(string id)
         {
+            var resource = base.FindResourceByFileName(id);
+            if (resource != null)
+                return resource;
             foreach (var glyph in CharToGlyph)
             {
                 if (glyph.Value.Texture.ResourceFile == id) return glyph.Value.Texture;

@@ -465,6 +465,8 @@ namespace Branonia.Framework.Objects.Models.Scenes
 		{
 			OwnerPackage.RiseEvents(this, layer, OwnerPackage.Delegate.Layer.Remove, OwnerPackage.Delegate.Layer.AddOrRemove);
 			Layers.Remove(layer);
+			if (SelectedLayer == layer)
+				SelectedLayer = null;
 			OwnerPackage.RiseEvents(this, layer, OwnerPackage.Delegate.Layer.Removed, OwnerPackage.Delegate.Layer.AddedOrRemoved);
 		}
 

@@ -84,8 +84,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
         /// </summary>
         public Layer GetLayer(string layerPath)
         {
-            // This checks the package's current scene even when a script scene override is set.
-            if (Package.CurrentScene == null)
+            if (Scene == null)
             {
                 throw new ScriptException(string.Format("CurrentScene is null, could not find layer {0}", layerPath));
             }
@@ -118,7 +117,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
         /// </summary>
         public VisualObject GetObject(string objectName)
         {
-            if (Package.CurrentScene == null)
+            if (Scene == null)
             {
                 throw new ScriptException(string.Format("CurrentScene is null, could not find object {0}", objectName));
             }
@@ -170,7 +169,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
         /// </summary>
         public T GetObject<T>(string objectName) where T : VisualObject
         {
-            if (Package.CurrentScene == null)
+            if (Scene == null)
             {
                 throw new ScriptException(string.Format("CurrentScene is null, could not find object {0}", objectName));
             }

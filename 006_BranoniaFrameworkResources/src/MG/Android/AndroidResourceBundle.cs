@@ -114,9 +114,9 @@ namespace Branonia.Framework.Resources.MG.Android
                 uint alpha = ((pixel >> 24) & 0xFF);
 
                 //premultiply alpha
-                uint blue = ((pixel & 0x000000FF) * alpha) >> 8;
-                uint green = (((pixel & 0x0000FF00) >> 8) * alpha) >> 8;
-                uint red = (((pixel & 0x00FF0000) >> 16) * alpha) >> 8;
+                uint blue = ((pixel & 0x000000FF) * alpha) / 255;
+                uint green = (((pixel & 0x0000FF00) >> 8) * alpha) / 255;
+                uint red = (((pixel & 0x00FF0000) >> 16) * alpha) / 255;
 
                 //set pixel
                 pixel &= 0xFF000000;
@@ -205,9 +205,9 @@ namespace Branonia.Framework.Resources.MG.Android
                   uint alpha = ((pixel >> 24) & 0xFF);
   
                   //premultiply alpha
-                  uint blue = ((pixel & 0x000000FF) * alpha) >> 8;
-                  uint green = (((pixel & 0x0000FF00) >> 8) * alpha) >> 8;
-                  uint red = (((pixel & 0x00FF0000) >> 16) * alpha) >> 8;
+                  uint blue = ((pixel & 0x000000FF) * alpha) / 255;
+                  uint green = (((pixel & 0x0000FF00) >> 8) * alpha) / 255;
+                  uint red = (((pixel & 0x00FF0000) >> 16) * alpha) / 255;
   
                   //set pixel
                   pixel &= 0xFF000000;

@@ -39,7 +39,7 @@ namespace Branonia.Framework.Serialization
             // when present.
             PropertyInfo prop = Value.GetType().GetProperties().FirstOrDefault( p => p.Name == "Name");
             if (prop != null)
-                return prop.GetValue(Value).ToString();
+                return Convert.ToString(prop.GetValue(Value));
 
             return Value.ToString();
         }

@@ -1,8 +1,8 @@
 namespace Branonia.Framework.Engine.Graphics.Particles.Modifiers
 {
 	/// <summary>
-	/// Fades alpha in over the first half of life and out over the second, with full alpha exactly
-	/// at the midpoint.
+	/// Fades alpha in over the first half of life and out over the second, with the start alpha
+	/// exactly at the midpoint.
 	/// </summary>
 	public class LifeAlphaModifier : Modifier
 	{
@@ -38,7 +38,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles.Modifiers
 			}
 			else
 			{
-				particle.Color.A = byte.MaxValue;
+				particle.Color.A = particle.StartColor.A;
 			}
 
 			// Premultiplies colour by alpha; the shift by 8 divides by 256, so 255 * 255 >> 8 =

@@ -59,8 +59,10 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
         {
             base.OnFinish();
             Adapter.Finish();
-            // Clearing the skeleton's active animation on finish lets another animation claim it.
-            AnimatedObject.ActualSkeletalAnimation = null;
+            // Clearing the skeleton's active animation on finish lets another animation claim it;
+            // one that another animation has already claimed is left to it.
+            if (AnimatedObject.ActualSkeletalAnimation == this)
+                AnimatedObject.ActualSkeletalAnimation = null;
         }
 
         public void SetMix(string prev, float duration)
