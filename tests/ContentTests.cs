@@ -54,6 +54,14 @@ namespace Branonia.Tests
 				Assert.Equal(0, Gpu.At(pixels, 95, 79, 256).R);
 				Assert.Equal(0, Gpu.At(pixels, 160, 79, 256).R);
 				Assert.Equal(0, Gpu.At(pixels, 103, 90, 256).R);
+
+				// Emptied, the text draws nothing and has no bounds.
+				var title = (TextItem)Play.Scene(player).FindObjectByName("title");
+				player.Context.SceneManager.Package.ScriptFacade.ScriptText.SetText("title", "");
+				Play.Frames(player, 2);
+				pixels = Gpu.Draw(device, () => player.Draw(0, 256, 192), 256, 192);
+				Assert.Equal(0, Gpu.At(pixels, 103, 79, 256).R);
+				Assert.False(title.GetBounds().IsValid());
 			});
 		}
 
@@ -141,12 +149,31 @@ namespace Branonia.Tests
 				Play.Frames(player, 5);
 				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.Track);
 				Assert.Null(scenes.NextTrack);
+				// The faded-out track was stopped.
+				Assert.True(Stopped(scenes.Content.LoadSoundTrack("theme")));
+				Assert.False(Stopped(scenes.Track));
+
+				// A paused track resumes where it is; it is not queued to play again.
+				scenes.Package.SoundPlayer.Pause();
+				scenes.Package.SoundPlayer.Resume();
+				Assert.Null(scenes.NextTrack);
+				Assert.False(Stopped(scenes.Track));
 
 				// A stopped track plays again when asked for.
 				scenes.Package.ScriptFacade.Music.Stop(0);
 				scenes.Package.ScriptFacade.Music.Play("other", 0);
 				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.NextTrack);
 			});
+		}
+
+		/// <summary>
+		/// Whether the Android track under the engine's track is stopped.
+		/// </summary>
+		private static bool Stopped(SoundTrack track)
+		{
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			var android = typeof(SoundTrack).GetFields(flags).Select(f => f.GetValue(track)).OfType<Branonia.Framework.SoundAdapter.Android.AndroidSoundTrack>().Single();
+			return ((Branonia.Framework.SoundAdapter.Android.AndroidSoundEffectInstance)typeof(Branonia.Framework.SoundAdapter.Android.AndroidSoundTrack).GetField("_instance", flags).GetValue(android)).IsStoped;
 		}
 
 		[Fact]

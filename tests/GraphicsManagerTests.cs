@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Branonia.Framework.Engine.Content;
 using Branonia.Framework.Engine.Graphics;
 using Branonia.Framework.Engine.Graphics.GeometryTree;
@@ -84,6 +85,75 @@ namespace Branonia.Tests
 				Assert.Equal(new Color(0, 0, 0, 0), Gpu.At(pixels, (int)outside.X, (int)outside.Y));
 				Assert.InRange(centre.X, 32, 64);
 				Assert.InRange(centre.Y, 0, 32);
+			});
+		}
+
+		[Fact]
+		public void NarrowerFovZoomsIn()
+		{
+			var wide = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64 };
+			var narrow = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64, Fov = (float)Math.PI / 3 };
+			wide.Apply();
+			narrow.Apply();
+
+			var point = new Vector(612, -384);
+			Assert.Equal(32 + 100 / 768f * 32, wide.SceneToViewPort(point).X, 2);
+			Assert.Equal(32 + 100 / 768f * 32 * (float)Math.Sqrt(3), narrow.SceneToViewPort(point).X, 2);
+		}
+
+		/// <summary>
+		/// Canvases record their draws as graphics objects: textured triangles draw with their
+		/// texture, a triangle buffer with the canvas colour, and the canvas sorts by its nearest
+		/// point, or by its first one with UseFirstZ.
+		/// </summary>
+		[Fact]
+		public void CanvasDrawsWithItsTextureAndColourAndSortsByItsNearestPoint()
+		{
+			Gpu.Run(device =>
+			{
+				var manager = new GraphicsManager();
+				manager.Driver = RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device));
+				manager.ClearTransforms();
+				Texture texture;
+				using (var png = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "data", "pixels.png")))
+					texture = new ContentBundle(manager, "Content").LoadTexture(png, false);
+
+				var nearest = manager.CreateCanvas(false, false);
+				nearest.Clear();
+				nearest.DrawTriangles(new[] { new RenderVertex(new Vector(-9000, 0, 5), 0, 0, 0), new RenderVertex(new Vector(-9000, 1, 3), 0, 0, 0), new RenderVertex(new Vector(-9001, 0, 4), 0, 0, 0) }, new ushort[] { 0, 1, 2 }, null);
+				Assert.Equal(3, nearest.Z);
+				var first = manager.CreateCanvas(false, true);
+				first.Clear();
+				first.DrawEdges(new[] { new Vector(-9000, 0, 5), new Vector(-9000, 1, 3) });
+				Assert.Equal(5, first.Z);
+
+				// Every corner samples the middle of the blue texel, (2, 0) of the 3x2 image.
+				var textured = manager.CreateCanvas(true, true);
+				textured.Clear();
+				textured.Texture = texture;
+				var uv = new Vector(2.5f / 3, 0.25f);
+				textured.DrawTriangles(new[] { new Vector(600, -300), new Vector(700, -300), new Vector(700, -400), new Vector(600, -400) }, new[] { uv, uv, uv, uv }, new ushort[] { 0, 1, 2, 0, 2, 3 });
+				var tinted = manager.CreateCanvas(false, true);
+				tinted.Clear();
+				tinted.Color = new Branonia.Framework.Mathematics.Color(255, 0, 0, 255);
+				var white = new[] { new Vector(300, -300), new Vector(400, -300), new Vector(400, -400), new Vector(300, -400) }.Select(p => new RenderVertex(p, uint.MaxValue, 0, 0)).ToArray();
+				tinted.DrawTriangles(white, new ushort[] { 0, 1, 2, 0, 2, 3 }, null);
+				textured.Reorder();
+				tinted.Reorder();
+
+				var camera = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64 };
+				camera.Apply();
+				var pixels = Gpu.Draw(device, () =>
+				{
+					manager.Driver.Clear(0xff000000, 1);
+					manager.Render(manager.Driver, camera);
+					manager.Driver.Finish();
+				});
+
+				var blue = camera.SceneToViewPort(new Vector(650, -350));
+				var red = camera.SceneToViewPort(new Vector(350, -350));
+				Assert.Equal(new Color(0, 0, 255, 255), Gpu.At(pixels, (int)blue.X, (int)blue.Y));
+				Assert.Equal(new Color(255, 0, 0, 255), Gpu.At(pixels, (int)red.X, (int)red.Y));
 			});
 		}
 	}

@@ -57,6 +57,11 @@ namespace Branonia.Tests
 			Assert.NotEqual(readSprite.Id, clone.Id);
 			Assert.Equal(readSprite.Transform.Position, clone.Transform.Position);
 
+			// Removing the selected layer leaves the scene's actual layer one that it still holds.
+			var extra = readScene.AddLayer("extra");
+			readScene.RemoveLayer(readScene.ActualLayer);
+			Assert.Same(extra, readScene.ActualLayer);
+
 			readSprite.SaveLocalState();
 			readSprite.Transform.Position = new Vector(1, 1);
 			readSprite.Visible = false;
@@ -87,6 +92,8 @@ namespace Branonia.Tests
 				Play.Touch(player, 512, 384, MotionType.Down);
 				Play.Touch(player, 512, 384, MotionType.Up);
 				Play.Touch(player, 600, 600, MotionType.Up);
+				// Stopping a motion kind that no control has an event for passes over them all.
+				Scenes(player).StopMotion(MotionType.None);
 			});
 
 			Assert.Equal(new[] { "down button", "up button", "up panel" }, Play.Log);
@@ -109,16 +116,30 @@ namespace Branonia.Tests
 			next.Initialized = Sample.Script(new Event(), "log.Message('initialized');");
 			next.Splash = package.AddSplashScene("splash");
 			next.Splash.Initialized = Sample.Script(new Event(), "log.Message('splash');");
+			// The splash's texture is unreleasable and stays loaded; the menu's own is released.
+			var images = new[] { "shared", "menu" }.Select(name => new Branonia.Framework.Objects.Models.Resources.ResourceImage(name, 64, 64) { ResourceFile = name }).ToArray();
+			package.Resources.Resources.AddRange(images);
+			menu.Layers[0].AddObject(new SpriteItem(menu.Layers[0], "shared", images[0], new ObjectTransform()));
+			menu.Layers[0].AddObject(new SpriteItem(menu.Layers[0], "menu", images[1], new ObjectTransform()));
+			next.Splash.Layers[0].AddObject(new SpriteItem(next.Splash.Layers[0], "shared", images[0], new ObjectTransform()));
 
 			Gpu.Run(device =>
 			{
-				var player = Play.Start(device, package, new[] { next });
+				var player = Play.Start(device, package, new[] { next }, folder =>
+				{
+					foreach (var image in images)
+						File.Copy(Path.Combine(System.AppContext.BaseDirectory, "data", "pixels.png"), Path.Combine(folder, image.ResourceFile + ".png"));
+				});
 				for (var i = 0; i < 50 && Scenes(player).Splash == null; i++)
 					Play.Frames(player, 1);
 				var splash = Scenes(player).Splash;
 				Assert.True(splash.Visible);
 				Assert.True(Scenes(player).isLoading);
+				var shared = Scenes(player).Content.LoadTexture("shared", true);
+				var menuTexture = Scenes(player).Content.LoadTexture("menu", false);
 				Play.Frames(player, 20);
+				Assert.Same(shared, Scenes(player).Content.LoadTexture("shared", true));
+				Assert.NotSame(menuTexture, Scenes(player).Content.LoadTexture("menu", false));
 
 				Assert.Equal("sc_next", Scenes(player).Scene.Name);
 				Assert.NotNull(splash);
@@ -130,12 +151,40 @@ namespace Branonia.Tests
 		}
 
 		[Fact]
+		public void PreloadedPackageStartsInTheMenuAsTheContentLoadDoes()
+		{
+			var package = Play.Package();
+			Menu(package);
+			package.CurrentScene = package.AddGameScene("other");
+
+			Gpu.Run(device =>
+			{
+				Play.Start(device, package);
+				BranoniaPlayer.PreloadPackage();
+				try
+				{
+					var player = new BranoniaPlayer(Branonia.Framework.Rendering.RenderingFacade.Instance.Factory.CreateDriver(new Branonia.Framework.Rendering.MG.MonoGameNativeWindow(device)), "Content");
+					player.Load();
+					Play.Frames(player, 5);
+					Assert.Equal("sc_menu", Scenes(player).Scene.Name);
+				}
+				finally
+				{
+					typeof(BranoniaPlayer).GetField("_preloadedPackage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+				}
+			});
+		}
+
+		[Fact]
 		public void TransformAnimationsMoveAndFadeOverTime()
 		{
 			var package = Play.Package();
 			var menu = Menu(package);
 			Sprite(menu.Layers[0], "ball", 100, -100);
 			menu.Loaded = Sample.Script(new Event(), "object.SetPosition('ball', 300, -100, 0, 1);", "object.SetOpacity('ball', 0, 1);");
+
+			// An object in no scene yet takes a transform change at once, with no event.
+			new SpriteItem().RiseTransformChanged();
 
 			Gpu.Run(device =>
 			{
@@ -324,7 +373,9 @@ namespace Branonia.Tests
 		public void BitmapFontTextBoundsAreAsWideAsTheLine()
 		{
 			Play.Reset();
-			var title = (TextItem)Sample.Build().FindSceneByName("sc_menu").FindObjectByName("title");
+			var package = Sample.Build();
+			var title = (TextItem)package.FindSceneByName("sc_menu").FindObjectByName("title");
+			Assert.Same(title.Font, package.FindResourceByFileName("font"));
 
 			var size = title.GetFontString().Bounds.GetSize();
 
@@ -362,6 +413,10 @@ namespace Branonia.Tests
 				var lit = Enumerable.Range(110, 40).Sum(x => Gpu.At(pixels, x, 96, 256).R);
 				Assert.True(lit > 0);
 				Assert.Equal(0, Gpu.At(pixels, 20, 20, 256).R);
+
+				// Stopping an emitter that no longer runs is done at once.
+				emitter.Terminate();
+				Assert.False(emitter.Stop().IsExecuting);
 			});
 		}
 

@@ -43,6 +43,19 @@ namespace Branonia.Tests
 
 				Assert.Equal(new Color(255, 0, 0, 255), Gpu.At(pixels, 10, 30));
 				Assert.Equal(new Color(0x60, 0x40, 0x20, 0), Gpu.At(pixels, 50, 30));
+
+				// SetEffect draws through the modelview matrix it is given.
+				pixels = Gpu.Draw(device, () =>
+				{
+					driver.Clear(0xff204060, 1);
+					driver.ProjectionTransform = PixelProjection;
+					((MonoGameRenderDriver)driver).SetEffect(factory.CreateSolidEffect(driver), Matrix.CreateTranslate(32, 0, 0));
+					driver.VerextBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
+					driver.Render(RenderPrimitiveType.TriangleList, 0);
+					driver.Finish();
+				});
+				Assert.Equal(new Color(0x60, 0x40, 0x20, 0), Gpu.At(pixels, 10, 30));
+				Assert.Equal(new Color(255, 0, 0, 255), Gpu.At(pixels, 50, 30));
 			});
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -44,6 +45,50 @@ namespace Branonia.Tests
 		public string Name;
 
 		public Dictionary<string, List<int>> Tricks;
+	}
+
+	[System.Flags]
+	public enum Marks
+	{
+		Low = 1,
+		High = 512,
+	}
+
+	public class Tally
+	{
+		public string Id { get; set; }
+
+		public int[] Counts;
+
+		public Marks Marks;
+
+		public List<Tally> Others = new List<Tally>();
+	}
+
+	/// <summary>
+	/// Written, and then unknown to the reader (see UnknownTypesAreReadPastAndDropped).
+	/// </summary>
+	public class Vanished
+	{
+		public string Id { get; set; }
+
+		public string Name = "gone";
+
+		public List<int> Counts = new List<int> { 1, 2 };
+	}
+
+	public class VanishedValue
+	{
+		public Node Node = new Node { Id = "inner", Name = "inner" };
+	}
+
+	public class Shelf
+	{
+		public List<object> Things = new List<object>();
+
+		public object Loose;
+
+		public string After;
 	}
 
 	public class SerializerTests
@@ -103,6 +148,57 @@ namespace Branonia.Tests
 			var code = BranoniaSerializer.Instance.GenerateTypeRegistrationCode();
 
 			Assert.Contains("new Instantiator(\"Dictionary<String, List<Int32>>\", typeof(Dictionary<String, List<Int32>>), () => new Dictionary<String, List<Int32>>()),", code);
+			// The serializer makes strings and arrays itself; they have no parameterless constructor.
+			BranoniaSerializer.Instance.Serialize(new Tally { Counts = new[] { 1 } }, new MemoryStream());
+			code = BranoniaSerializer.Instance.GenerateTypeRegistrationCode();
+			Assert.Contains("new Instantiator(\"String\", typeof(String), () => null),", code);
+			Assert.Contains("new Instantiator(\"Int32[]\", typeof(Int32[]), () => null),", code);
+			Assert.Contains("new Instantiator(\"Int32\", typeof(Int32), () => new Int32()),", code);
+		}
+
+		[Fact]
+		public void ValueArraysEnumsPastAByteAndGeneratedIdsRoundTrip()
+		{
+			// Tallies saved by an earlier run keep the Id that run generated, "1"; the new one has none.
+			var tally = new Tally { Id = "1", Counts = new[] { 3, 5 }, Marks = Marks.Low | Marks.High };
+			tally.Others.Add(new Tally { Id = null, Counts = new int[0], Marks = (Marks)(-1) });
+
+			var clone = (Tally)BranoniaSerializer.CloneObject(tally);
+
+			Assert.Equal(new[] { 3, 5 }, clone.Counts);
+			Assert.Equal(Marks.Low | Marks.High, clone.Marks);
+			Assert.Empty(clone.Others[0].Counts);
+			Assert.Equal((Marks)(-1), clone.Others[0].Marks);
+			Assert.NotSame(clone, clone.Others[0]);
+			Assert.NotEqual("1", tally.Others[0].Id);
+		}
+
+		[Fact]
+		public void UnknownTypesAreReadPastAndDropped()
+		{
+			var shelf = new Shelf { Loose = new VanishedValue(), After = "after" };
+			shelf.Things.Add(new Vanished { Id = "v" });
+			shelf.Things.Add(new Node { Id = "n", Name = "kept" });
+			var stream = new MemoryStream();
+			BranoniaSerializer.Instance.Serialize(shelf, stream);
+			// The reader no longer knows the two types: their names are changed in the stream.
+			var data = stream.ToArray();
+			Rename(data, "Branonia.Tests.Vanished", "Branonia.Tests.Banished");
+
+			var read = (Shelf)BranoniaSerializer.Instance.Deserialize(new MemoryStream(data));
+
+			Assert.Null(read.Things[0]);
+			Assert.Equal("kept", ((Node)read.Things[1]).Name);
+			Assert.Null(read.Loose);
+			Assert.Equal("after", read.After);
+		}
+
+		private static void Rename(byte[] data, string from, string to)
+		{
+			var find = Encoding.UTF8.GetBytes(from);
+			for (var i = 0; i + find.Length <= data.Length; i++)
+				if (data.AsSpan(i, find.Length).SequenceEqual(find))
+					Encoding.UTF8.GetBytes(to).CopyTo(data, i);
 		}
 
 		[Fact]

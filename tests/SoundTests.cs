@@ -55,22 +55,5 @@ namespace Branonia.Tests
 			effect.Play(false);
 			effect.ReleaseRenderResources();
 		}
-
-		[Fact]
-		public void TracksShareOneChannel()
-		{
-			var first = new AndroidSoundTrack(Silence);
-			var second = new AndroidSoundTrack(Silence);
-
-			first.Play();
-			first.Pause();
-			first.Resume();
-			second.Play();
-			second.SetVolume(0.3f);
-			first.Resume();
-			second.Stop();
-			second.Resume();
-			first.Play();
-		}
 	}
 }

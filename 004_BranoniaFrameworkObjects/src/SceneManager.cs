@@ -735,8 +735,7 @@ namespace Branonia.Framework.Objects
         }
 
         /// <summary>
-        /// Every control in the scene must have an event for this motion type, because GetEvent can
-        /// return null.
+        /// Controls with no event for this motion type are passed over.
         /// </summary>
         public void StopMotion(MotionType type)
         {
@@ -744,7 +743,8 @@ namespace Branonia.Framework.Objects
             foreach (var control in Scene.Controls)
             {
                 var eventMotion = GetEvent(control, type);
-                eventMotion.StopRising();
+                if (eventMotion != null)
+                    eventMotion.StopRising();
             }
         }
 

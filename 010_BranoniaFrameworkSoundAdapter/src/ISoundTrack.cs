@@ -1,8 +1,7 @@
 namespace Branonia.Framework.SoundAdapter
 {
     /// <summary>
-    /// A music track. Tracks share one music channel: playing one stops the one that played
-    /// before, and the track repeats until it is stopped.
+    /// A music track. It repeats until it is stopped.
     /// </summary>
     public interface ISoundTrack
     {

@@ -1,13 +1,10 @@
 namespace Branonia.Framework.SoundAdapter.Android
 {
     /// <summary>
-    /// A music file on an instance of its own. The track that plays is remembered, so the next
-    /// one to play stops it.
+    /// A music file on an instance of its own.
     /// </summary>
     public class AndroidSoundTrack : ISoundTrack
     {
-        private static AndroidSoundTrack _playing;
-
         private readonly AndroidSoundEffectInstance _instance;
 
         public AndroidSoundTrack(string path)
@@ -17,9 +14,6 @@ namespace Branonia.Framework.SoundAdapter.Android
 
         public void Play()
         {
-            if (_playing != null && _playing != this)
-                _playing.Stop();
-            _playing = this;
             _instance.Play(true);
         }
 

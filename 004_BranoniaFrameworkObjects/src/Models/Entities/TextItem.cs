@@ -211,10 +211,10 @@ namespace Branonia.Framework.Objects.Models.Entities
                 return;
             }
 
-            // An empty layout replaces the previous batch with an empty one, with no bounds.
+            // An empty layout replaces the previous batch with a hidden, empty one, with no bounds.
             if (fs.Chars.Count == 0)
             {
-                SetSpriteBatchItems(new[] { new Engine.Graphics.GeometryTree.BatchItem() });
+                SetSpriteBatchItems(new[] { new Engine.Graphics.GeometryTree.BatchItem { Visible = false } });
                 SetSpriteBatch(new SpriteBatchedVertex[0], null);
                 return;
             }
