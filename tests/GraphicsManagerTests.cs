@@ -127,18 +127,22 @@ namespace Branonia.Tests
 				first.DrawEdges(new[] { new Vector(-9000, 0, 5), new Vector(-9000, 1, 3) });
 				Assert.Equal(5, first.Z);
 
-				// Every corner samples the middle of the blue texel, (2, 0) of the 3x2 image.
-				var textured = manager.CreateCanvas(true, true);
-				textured.Clear();
-				textured.Texture = texture;
+				// Every corner samples the middle of the blue texel, (2, 0) of the 3x2 image; without
+				// UseTransform the canvas transform is baked into the triangles.
 				var uv = new Vector(2.5f / 3, 0.25f);
-				textured.DrawTriangles(new[] { new Vector(600, -300), new Vector(700, -300), new Vector(700, -400), new Vector(600, -400) }, new[] { uv, uv, uv, uv }, new ushort[] { 0, 1, 2, 0, 2, 3 });
+				foreach (var x in new[] { 600, 800 })
+				{
+					var textured = manager.CreateCanvas(x == 600, true);
+					textured.Clear();
+					textured.Texture = texture;
+					textured.DrawTriangles(new[] { new Vector(x, -300), new Vector(x + 100, -300), new Vector(x + 100, -400), new Vector(x, -400) }, new[] { uv, uv, uv, uv }, new ushort[] { 0, 1, 2, 0, 2, 3 });
+					textured.Reorder();
+				}
 				var tinted = manager.CreateCanvas(false, true);
 				tinted.Clear();
 				tinted.Color = new Branonia.Framework.Mathematics.Color(255, 0, 0, 255);
 				var white = new[] { new Vector(300, -300), new Vector(400, -300), new Vector(400, -400), new Vector(300, -400) }.Select(p => new RenderVertex(p, uint.MaxValue, 0, 0)).ToArray();
 				tinted.DrawTriangles(white, new ushort[] { 0, 1, 2, 0, 2, 3 }, null);
-				textured.Reorder();
 				tinted.Reorder();
 
 				var camera = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64 };
@@ -151,8 +155,10 @@ namespace Branonia.Tests
 				});
 
 				var blue = camera.SceneToViewPort(new Vector(650, -350));
+				var bakedBlue = camera.SceneToViewPort(new Vector(850, -350));
 				var red = camera.SceneToViewPort(new Vector(350, -350));
 				Assert.Equal(new Color(0, 0, 255, 255), Gpu.At(pixels, (int)blue.X, (int)blue.Y));
+				Assert.Equal(new Color(0, 0, 255, 255), Gpu.At(pixels, (int)bakedBlue.X, (int)bakedBlue.Y));
 				Assert.Equal(new Color(255, 0, 0, 255), Gpu.At(pixels, (int)red.X, (int)red.Y));
 			});
 		}

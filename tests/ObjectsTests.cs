@@ -93,6 +93,7 @@ namespace Branonia.Tests
 				Play.Touch(player, 512, 384, MotionType.Up);
 				Play.Touch(player, 600, 600, MotionType.Up);
 				// Stopping a motion kind that no control has an event for passes over them all.
+				Scenes(player).Scene.AddControl((SpriteItem)Scenes(player).Scene.FindObjectByName("button"));
 				Scenes(player).StopMotion(MotionType.None);
 			});
 

@@ -31,10 +31,11 @@ namespace Branonia.Tests
 			{
 				var factory = RenderingFacade.Instance.Factory;
 				var driver = factory.CreateDriver(new MonoGameNativeWindow(device));
+				var solid = factory.CreateSolidEffect(driver);
 				var pixels = Gpu.Draw(device, () =>
 				{
 					driver.Clear(0xff204060, 1);
-					driver.Effect = factory.CreateSolidEffect(driver);
+					driver.Effect = solid;
 					driver.ProjectionTransform = PixelProjection;
 					driver.VerextBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
 					driver.Render(RenderPrimitiveType.TriangleList, 0);
@@ -49,7 +50,7 @@ namespace Branonia.Tests
 				{
 					driver.Clear(0xff204060, 1);
 					driver.ProjectionTransform = PixelProjection;
-					((MonoGameRenderDriver)driver).SetEffect(factory.CreateSolidEffect(driver), Matrix.CreateTranslate(32, 0, 0));
+					((MonoGameRenderDriver)driver).SetEffect(solid, Matrix.CreateTranslate(32, 0, 0));
 					driver.VerextBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
 					driver.Render(RenderPrimitiveType.TriangleList, 0);
 					driver.Finish();
