@@ -45,18 +45,39 @@ namespace Branonia.Tests
 			}
 		}
 
+		/// <summary>
+		/// A manager on the device's driver, and the 3x2 test image loaded through it.
+		/// </summary>
+		private static GraphicsManager Manager(Microsoft.Xna.Framework.Graphics.GraphicsDevice device, out Texture texture)
+		{
+			var manager = new GraphicsManager();
+			manager.Driver = RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device));
+			manager.ClearTransforms();
+			using (var png = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "data", "pixels.png")))
+				texture = new ContentBundle(manager, "Content").LoadTexture(png, false);
+			return manager;
+		}
+
+		/// <summary>
+		/// Renders the manager through the camera into a 64 by 64 target.
+		/// </summary>
+		private static Color[] Render(Microsoft.Xna.Framework.Graphics.GraphicsDevice device, GraphicsManager manager, CameraPerspective camera)
+		{
+			return Gpu.Draw(device, () =>
+			{
+				manager.Driver.Clear(0xff000000, 1);
+				manager.Render(manager.Driver, camera);
+				manager.Driver.Finish();
+			});
+		}
+
 		[Fact]
 		public void TreeItemIsDrawnWithItsTextureAtItsProjectedPlace()
 		{
 			Gpu.Run(device =>
 			{
-				var manager = new GraphicsManager();
-				manager.Driver = RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device));
-				manager.ClearTransforms();
-				var content = new ContentBundle(manager, "Content");
 				Texture texture;
-				using (var png = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "data", "pixels.png")))
-					texture = content.LoadTexture(png, false);
+				var manager = Manager(device, out texture);
 
 				// Every corner samples the middle of the blue texel, (2, 0) of the 3x2 image.
 				var corners = new[] { new Vector(600, -300), new Vector(700, -300), new Vector(700, -400), new Vector(600, -400) };
@@ -72,12 +93,7 @@ namespace Branonia.Tests
 
 				var camera = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64 };
 				camera.Apply();
-				var pixels = Gpu.Draw(device, () =>
-				{
-					manager.Driver.Clear(0xff000000, 1);
-					manager.Render(manager.Driver, camera);
-					manager.Driver.Finish();
-				});
+				var pixels = Render(device, manager, camera);
 
 				var centre = camera.SceneToViewPort(new Vector(650, -350));
 				var outside = camera.SceneToViewPort(new Vector(550, -350));
@@ -111,12 +127,8 @@ namespace Branonia.Tests
 		{
 			Gpu.Run(device =>
 			{
-				var manager = new GraphicsManager();
-				manager.Driver = RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device));
-				manager.ClearTransforms();
 				Texture texture;
-				using (var png = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "data", "pixels.png")))
-					texture = new ContentBundle(manager, "Content").LoadTexture(png, false);
+				var manager = Manager(device, out texture);
 
 				var nearest = manager.CreateCanvas(false, false);
 				nearest.Clear();
@@ -147,12 +159,7 @@ namespace Branonia.Tests
 
 				var camera = new CameraPerspective { ViewPortWidth = 64, ViewPortHeight = 64 };
 				camera.Apply();
-				var pixels = Gpu.Draw(device, () =>
-				{
-					manager.Driver.Clear(0xff000000, 1);
-					manager.Render(manager.Driver, camera);
-					manager.Driver.Finish();
-				});
+				var pixels = Render(device, manager, camera);
 
 				var blue = camera.SceneToViewPort(new Vector(650, -350));
 				var bakedBlue = camera.SceneToViewPort(new Vector(850, -350));
