@@ -137,14 +137,14 @@ namespace Branonia.Tests
 				Play.Frames(player, 10);
 				var scenes = player.Context.SceneManager;
 				var beep = (SoundEffectInstance)((SoundComponent)Play.Scene(player).FindObjectByName("button").Components.First(c => c.Name == "beep")).GetSoundEffectInstance();
-				Assert.False(beep.IsStoped);
+				Assert.False(beep.IsStopped);
 				Assert.True(beep.IsLooped);
 				Assert.Same(scenes.Content.LoadSoundTrack("theme"), scenes.Track);
 
 				scenes.Package.ScriptFacade.Sound.Stop("button", 0);
 				scenes.Package.ScriptFacade.Music.Play("other", 0.2f);
 				Play.Frames(player, 2);
-				Assert.True(beep.IsStoped);
+				Assert.True(beep.IsStopped);
 				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.NextTrack);
 				Play.Frames(player, 5);
 				Assert.Same(scenes.Content.LoadSoundTrack("other"), scenes.Track);
@@ -173,7 +173,7 @@ namespace Branonia.Tests
 		{
 			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			var android = typeof(SoundTrack).GetFields(flags).Select(f => f.GetValue(track)).OfType<Branonia.Framework.SoundAdapter.Android.AndroidSoundTrack>().Single();
-			return ((Branonia.Framework.SoundAdapter.Android.AndroidSoundEffectInstance)typeof(Branonia.Framework.SoundAdapter.Android.AndroidSoundTrack).GetField("_instance", flags).GetValue(android)).IsStoped;
+			return ((Branonia.Framework.SoundAdapter.Android.AndroidSoundEffectInstance)typeof(Branonia.Framework.SoundAdapter.Android.AndroidSoundTrack).GetField("_instance", flags).GetValue(android)).IsStopped;
 		}
 
 		[Fact]

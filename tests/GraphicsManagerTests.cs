@@ -26,7 +26,7 @@ namespace Branonia.Tests
 
 			public Matrix[] Tranfsorms { get; set; }
 
-			public int RendeQueue { get; set; }
+			public int RenderQueue { get; set; }
 
 			public Bounds Bounds = new Bounds();
 
@@ -39,7 +39,7 @@ namespace Branonia.Tests
 
 			public int GeometryNodeId { get; set; }
 
-			public bool GetVisiblity()
+			public bool GetVisibility()
 			{
 				return true;
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Objects;
 using Branonia.Framework.Objects.Models;
 using Branonia.Framework.Objects.Models.Scenes;

@@ -52,7 +52,7 @@ namespace Branonia.Tests
 			var instance = bundle.LoadSoundEffect("click").CreateInstance();
 			Assert.InRange(instance.Duration, 0.45f, 0.65f);
 			instance.Play(false);
-			Assert.False(instance.IsStoped);
+			Assert.False(instance.IsStopped);
 
 			using (var reader = new StreamReader(bundle.LoadBytes("scene.moonscene")))
 				Assert.Equal("raw", reader.ReadToEnd());

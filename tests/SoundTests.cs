@@ -19,30 +19,30 @@ namespace Branonia.Tests
 		public void InstancePlaysLoopsPausesResumesAndStops()
 		{
 			var instance = new AndroidSoundEffect(Silence).CreateInstance();
-			Assert.True(instance.IsStoped);
+			Assert.True(instance.IsStopped);
 			Assert.InRange(instance.Duration, 0.45f, 0.65f);
 
 			instance.Play(true);
 			instance.SetVolume(0.5f);
 			Assert.True(instance.IsLooped);
 			Thread.Sleep(TimeSpan.FromSeconds(instance.Duration + 0.3));
-			Assert.False(instance.IsStoped);
+			Assert.False(instance.IsStopped);
 
 			instance.Pause();
-			Assert.False(instance.IsStoped);
+			Assert.False(instance.IsStopped);
 			instance.Resume();
-			Assert.False(instance.IsStoped);
+			Assert.False(instance.IsStopped);
 
 			instance.Stop();
-			Assert.True(instance.IsStoped);
+			Assert.True(instance.IsStopped);
 			instance.Resume();
-			Assert.True(instance.IsStoped);
+			Assert.True(instance.IsStopped);
 
 			instance.Play(false);
 			Assert.False(instance.IsLooped);
-			Assert.False(instance.IsStoped);
+			Assert.False(instance.IsStopped);
 			Thread.Sleep(TimeSpan.FromSeconds(instance.Duration + 0.3));
-			Assert.True(instance.IsStoped);
+			Assert.True(instance.IsStopped);
 			instance.ReleaseRenderResources();
 		}
 

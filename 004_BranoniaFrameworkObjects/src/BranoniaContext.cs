@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Branonia.Framework.Engine.Graphics;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Objects.Models;
 using Branonia.Framework.Objects.Models.Components;

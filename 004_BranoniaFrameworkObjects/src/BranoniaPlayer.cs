@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Branonia.Framework.Engine.Content;
 using Branonia.Framework.Engine.Graphics;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models;
 using Branonia.Framework.Objects.Models.Scenes;

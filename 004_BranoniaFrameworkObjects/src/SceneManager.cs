@@ -5,7 +5,7 @@ using Branonia.Framework.Engine;
 using Branonia.Framework.Engine.Content;
 using Branonia.Framework.Engine.Graphics;
 using Branonia.Framework.Engine.Graphics.GeometryTree;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Engine.Sound;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Mathematics.Geometry;
@@ -98,21 +98,21 @@ namespace Branonia.Framework.Objects
 
         public void UpdateScene(float timeDelta)
         {
-            GraphicsManager.HighLightLevel += timeDelta;
+            GraphicsManager.HighlightLevel += timeDelta;
 
             // Ping-pong highlight phase: the level grows by timeDelta and wraps by 1.5 once past
             // 0.75, so it stays in (-0.75, 0.75]. For example, 0.7 + 0.1 = 0.8 becomes -0.7. The
             // loop also copes with a delta larger than one period.
-            while (GraphicsManager.HighLightLevel > 0.75f)
+            while (GraphicsManager.HighlightLevel > 0.75f)
             {
-                GraphicsManager.HighLightLevel -= 1.5f;
+                GraphicsManager.HighlightLevel -= 1.5f;
             }
 
             // If the package turns highlighting off, the level is forced back to zero every frame
             // after the wrap. So the phase never builds up while highlighting is off.
             if (Package != null)
                 if (!Package.EnableHighlighting)
-                    GraphicsManager.HighLightLevel = 0f;
+                    GraphicsManager.HighlightLevel = 0f;
 
             // While loading, the script machine runs one command per frame. DoStep returning false
             // marks the end, and from then on the scene updates and back-button handling are

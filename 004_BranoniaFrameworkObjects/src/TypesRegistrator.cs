@@ -1,4 +1,4 @@
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models;

@@ -7,7 +7,7 @@ namespace Branonia.Framework.SoundAdapter
         /// <summary>
         /// True when neither playing nor paused.
         /// </summary>
-        bool IsStoped { get; }
+        bool IsStopped { get; }
 
         /// <summary>
         /// In seconds.

@@ -6,7 +6,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects;
 using Branonia.Framework.Objects.Models;

@@ -160,7 +160,7 @@ namespace Branonia.Framework.Engine.Content
                 soundEffect.Value.Stop();
                 foreach (var soundEffectInstance in soundEffect.Value.Instances)
                 {
-                    if (!soundEffectInstance.IsStoped)
+                    if (!soundEffectInstance.IsStopped)
                     {
                         _paused.Add(soundEffectInstance);
                     }

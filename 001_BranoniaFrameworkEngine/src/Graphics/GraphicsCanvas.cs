@@ -53,7 +53,7 @@ namespace Branonia.Framework.Engine.Graphics
 
         public float HighlightLevel { get; set; }
 
-        public void DrawTriangles(RenderVertex[] vertices,  ushort[] indicies, Texture texture)
+        public void DrawTriangles(RenderVertex[] vertices,  ushort[] indices, Texture texture)
         {
             // With UseFirstZ, only the first vertex's position updates Z; otherwise every vertex does.
             if (UseFirstZ)
@@ -61,7 +61,7 @@ namespace Branonia.Framework.Engine.Graphics
             else
                 foreach (var vertex in vertices)
                     TestZ(vertex.Position);
-            _graphicsObjects.Add(new TrianglesBuffer(_graphicsManager, vertices, indicies, texture, HighlightLevel, Color));
+            _graphicsObjects.Add(new TrianglesBuffer(_graphicsManager, vertices, indices, texture, HighlightLevel, Color));
         }
 
         public int RenderQueue { get; set; }

@@ -13,15 +13,15 @@ namespace Branonia.Framework.Engine.Graphics
     /// </summary>
     public class GraphicsManager
     {
-        public const int MinQueueu = 0;
-        public const int MaxQueueu = 1000;
+        public const int MinQueue = 0;
+        public const int MaxQueue = 1000;
 
         private IRenderDriver _driver;
         public bool DebugRender;
         private readonly List<GraphicsCanvas> _graphicsCanvases = new List<GraphicsCanvas>();
         public IGeometryTree GeometryTree = new Branonia.Framework.Engine.Graphics.GeometryTree.GeometryTree(16384, 0);
         public IRenderList RenderList = new RenderList(1024, 0);
-        public SortedList<float, ZLayer>[] RenderQueue = new SortedList<float, ZLayer>[GraphicsManager.MaxQueueu + 1];
+        public SortedList<float, ZLayer>[] RenderQueue = new SortedList<float, ZLayer>[GraphicsManager.MaxQueue + 1];
         public RenderEngine.RenderEngine RenderEngine = new RenderEngine.RenderEngine();
 
         public IRenderDriver Driver
@@ -40,11 +40,11 @@ namespace Branonia.Framework.Engine.Graphics
             }
         }
 
-        public GraphicsCanvas CreateCanvas(bool useTransform, bool useFirstZ, int renderQueueu = MinQueueu)
+        public GraphicsCanvas CreateCanvas(bool useTransform, bool useFirstZ, int renderQueue = MinQueue)
         {
             var gc = new GraphicsCanvas(this, useTransform, useFirstZ)
                          {
-                             RenderQueue = renderQueueu
+                             RenderQueue = renderQueue
                          };
 
             _graphicsCanvases.Add(gc);
@@ -138,7 +138,7 @@ namespace Branonia.Framework.Engine.Graphics
                 for (int j = 0; j < renderQueue.BatchCount; j++)
                 {
                     var batch = renderQueue.GetBatchRender(j);
-                    batch.Render(driver, SpriteBatch, camera, MathF.Abs(HighLightLevel), transforms);
+                    batch.Render(driver, SpriteBatch, camera, MathF.Abs(HighlightLevel), transforms);
                     calls++;
                 }
             }
@@ -169,7 +169,7 @@ namespace Branonia.Framework.Engine.Graphics
             }
         }
 
-        public static float HighLightLevel;
+        public static float HighlightLevel;
 
         /// <summary>
         /// The z layers are emptied first and each RenderQueueKey is reset, so that Clear's

@@ -30,7 +30,7 @@ namespace Branonia.Framework.Engine.Graphics
         void DrawTriangles(Vector[] points, Vector[] textureCoords, UInt16[] indexes);
         void DrawTriangles(Vector[] points);
 
-        void DrawTriangles(RenderVertex[] vertices, UInt16[] indicies, Texture texture);
+        void DrawTriangles(RenderVertex[] vertices, UInt16[] indices, Texture texture);
 
         /// <summary>
         /// Selects which render queue the following draws belong to.

@@ -93,8 +93,8 @@ namespace Branonia.Framework.Engine.Graphics
 
 						for (var j = 0; j < group.BatchItems.Length; j++)
 						{
-							var bi = group.BatchItems[j];
-							if (!bi.Visible)
+							var batchItem = group.BatchItems[j];
+							if (!batchItem.Visible)
 							{
 								continue;
 							}
@@ -102,19 +102,19 @@ namespace Branonia.Framework.Engine.Graphics
 
 							// Each four vertices are taken as a quad split into triangles 0-1-2
 							// and 0-2-3.
-							for (var q = 0; q < bi.Vertices.Length / 4; q++)
+							for (var q = 0; q < batchItem.Vertices.Length / 4; q++)
 							{
 								var x = q * 4;
-								t.A = bi.Vertices[x].GetPosition() * matrix;
-								t.B = bi.Vertices[x + 1].GetPosition() * matrix;
-								t.C = bi.Vertices[x + 2].GetPosition() * matrix;
+								t.A = batchItem.Vertices[x].GetPosition() * matrix;
+								t.B = batchItem.Vertices[x + 1].GetPosition() * matrix;
+								t.C = batchItem.Vertices[x + 2].GetPosition() * matrix;
 								if (frustum.Include(t))
 								{
 									includeItem = true;
 									break;
 								}
-								t.B = bi.Vertices[x + 2].GetPosition() * matrix;
-								t.C = bi.Vertices[x + 3].GetPosition() * matrix;
+								t.B = batchItem.Vertices[x + 2].GetPosition() * matrix;
+								t.C = batchItem.Vertices[x + 3].GetPosition() * matrix;
 								if (frustum.Include(t))
 								{
 									includeItem = true;

@@ -89,13 +89,13 @@ namespace Branonia.Framework.Engine.Graphics
 			}
 		}
 
-		public void DrawTriangles(RenderVertex[] vertices, ushort[] indicies, Texture texture)
+		public void DrawTriangles(RenderVertex[] vertices, ushort[] indices, Texture texture)
 		{
-			for (var i = 2; i < indicies.Length; i += 3)
+			for (var i = 2; i < indices.Length; i += 3)
 			{
 				_triangles.Add(
-					new Triangle(vertices[indicies[i - 2]].Position, vertices[indicies[i - 1]].Position,
-							vertices[indicies[i]].Position));
+					new Triangle(vertices[indices[i - 2]].Position, vertices[indices[i - 1]].Position,
+							vertices[indices[i]].Position));
 			}
 		}
 

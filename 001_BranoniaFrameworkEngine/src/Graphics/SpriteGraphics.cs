@@ -14,69 +14,69 @@ namespace Branonia.Framework.Engine.Graphics
 		public SpriteGraphics(GraphicsManager graphicsManager, Texture texture, Color color)
 		{
 			// A unit quad centred on the origin; V runs from 1 at the top to 0 at the bottom.
-			var vdata = new[]{
+			var vertices = new[]{
 				new RenderVertex(new Vector(-0.5f, 0.5f, 0f), color.Value, 0f, 1f),
 				new RenderVertex(new Vector(0.5f, 0.5f, 0f), color.Value, 1f, 1f),
 				new RenderVertex(new Vector(0.5f, -0.5f, 0f), color.Value, 1f, 0f),
 				new RenderVertex(new Vector(-0.5f, -0.5f, 0f), color.Value, 0f, 0f)
 			};
 
-			SetVertices(graphicsManager, vdata, texture);
+			SetVertices(graphicsManager, vertices, texture);
 		}
 
 		public SpriteGraphics(GraphicsManager graphicsManager, Vector position, Texture texture, Color color, float highlightLevel)
 		{
 			HighlightLevel = highlightLevel;
-			var vdata = new[]{
+			var vertices = new[]{
 				new RenderVertex(position + new Vector(-0.5f, 0.5f, 0f), color.Value, 0f, 1f),
 				new RenderVertex(position + new Vector(0.5f, 0.5f, 0f), color.Value, 1f, 1f),
 				new RenderVertex(position + new Vector(0.5f, -0.5f, 0f), color.Value, 1f, 0f),
 				new RenderVertex(position + new Vector(-0.5f, -0.5f, 0f), color.Value, 0f, 0f)
 			};
-			SetVertices(graphicsManager, vdata, texture);
+			SetVertices(graphicsManager, vertices, texture);
 		}
 
-		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rigthBottom, Texture texture, Color color, float highlightLevel)
+		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rightBottom, Texture texture, Color color, float highlightLevel)
 		{
 			HighlightLevel = highlightLevel;
-			var vdata = new [] {
+			var vertices = new [] {
 				new RenderVertex(leftTop, color.Value, 0f, 0f),
 				new RenderVertex(rightTop, color.Value, 1f, 0f),
-				new RenderVertex(rigthBottom, color.Value, 1f, 1f),
+				new RenderVertex(rightBottom, color.Value, 1f, 1f),
 				new RenderVertex(leftBottom, color.Value, 0f, 1f)
 			};
 
-			SetVertices(graphicsManager, vdata, texture);
+			SetVertices(graphicsManager, vertices, texture);
 		}
 
-		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rigthBottom, Texture texture, Vector textureLeftTop, Vector textureRightTop, Vector textureLeftBottom, Vector textureRightBottom, Color color, float highlightLevel)
+		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rightBottom, Texture texture, Vector textureLeftTop, Vector textureRightTop, Vector textureLeftBottom, Vector textureRightBottom, Color color, float highlightLevel)
 		{
 			HighlightLevel = highlightLevel;
-			var vdata = new [] {
+			var vertices = new [] {
 				new RenderVertex(leftTop, color.Value, textureLeftTop.X, textureLeftTop.Y),
 				new RenderVertex(rightTop, color.Value, textureRightTop.X, textureRightTop.Y),
-				new RenderVertex(rigthBottom, color.Value, textureRightBottom.X, textureRightBottom.Y),
+				new RenderVertex(rightBottom, color.Value, textureRightBottom.X, textureRightBottom.Y),
 				new RenderVertex(leftBottom, color.Value, textureLeftBottom.X, textureLeftBottom.Y)
 			};
 
-			SetVertices(graphicsManager, vdata, texture);
+			SetVertices(graphicsManager, vertices, texture);
 		}
 
 		/// <summary>
 		/// The corners are transformed once, when the quad is built; later changes to the matrix do
 		/// not affect the buffer.
 		/// </summary>
-		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rigthBottom, Texture texture, Vector textureLeftTop, Vector textureRightTop, Vector textureLeftBottom, Vector textureRightBottom, Color color, float highlightLevel, Matrix transform)
+		public SpriteGraphics(GraphicsManager graphicsManager, Vector leftTop, Vector rightTop, Vector leftBottom, Vector rightBottom, Texture texture, Vector textureLeftTop, Vector textureRightTop, Vector textureLeftBottom, Vector textureRightBottom, Color color, float highlightLevel, Matrix transform)
 		{
 			HighlightLevel = highlightLevel;
-			var vdata = new [] {
+			var vertices = new [] {
 				new RenderVertex(leftTop * transform, color.Value, textureLeftTop.X, textureLeftTop.Y),
 				new RenderVertex(rightTop * transform, color.Value, textureRightTop.X, textureRightTop.Y),
-				new RenderVertex(rigthBottom * transform, color.Value, textureRightBottom.X, textureRightBottom.Y),
+				new RenderVertex(rightBottom * transform, color.Value, textureRightBottom.X, textureRightBottom.Y),
                 new RenderVertex(leftBottom * transform, color.Value, textureLeftBottom.X, textureLeftBottom.Y)
 			};
 
-			SetVertices(graphicsManager, vdata, texture);
+			SetVertices(graphicsManager, vertices, texture);
 		}
 
 		public Texture Texture
@@ -95,11 +95,11 @@ namespace Branonia.Framework.Engine.Graphics
 
 		private void SetVertices(GraphicsManager graphicsManager, RenderVertex[] vertices, Texture texture)
 		{
-            var indicies = new ushort[] { 0, 1, 2, 0, 2, 3 };
+            var indices = new ushort[] { 0, 1, 2, 0, 2, 3 };
 
 			PrimitiveType = RenderPrimitiveType.TriangleList;
 			VertexBuffer = RenderingFacade.Instance.Factory.CreateVertexBuffer(
-				graphicsManager.Driver, vertices, indicies, true);
+				graphicsManager.Driver, vertices, indices, true);
 
 			// Set after the buffer is built. This setter clears Effect, so the texture's effect is
 			// chosen after it.

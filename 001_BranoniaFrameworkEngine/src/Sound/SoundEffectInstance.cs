@@ -32,9 +32,9 @@ namespace Branonia.Framework.Engine.Sound
             get { return _soundEffectInstance.IsLooped; }
         }
 
-        public bool IsStoped
+        public bool IsStopped
         {
-            get { return _soundEffectInstance.IsStoped; }
+            get { return _soundEffectInstance.IsStopped; }
         }
 
         public float Duration

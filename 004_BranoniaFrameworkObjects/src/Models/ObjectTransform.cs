@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Drawing.Design;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Editors;
 

@@ -25,7 +25,7 @@ namespace Branonia.Framework.SoundAdapter.Android
             get { return _player.Looping; }
         }
 
-        public bool IsStoped
+        public bool IsStopped
         {
             get { return !_player.IsPlaying && !_paused; }
         }

@@ -56,7 +56,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
             if (_items != null)
             {
                 for (var i = 0; i < _items.Count; i++)
-                    if (_items[i].GetVisiblity())
+                    if (_items[i].GetVisibility())
                         result.Add(_items[i]);
             }
 
@@ -75,7 +75,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
             if (_items != null)
             {
                 for (var i = 0; i < _items.Count; i++)
-                    if (_items[i].GetVisiblity())
+                    if (_items[i].GetVisibility())
                         result.Add(_items[i]);
             }
 
@@ -124,7 +124,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
             if (_items != null)
             {
                 for (var i = 0; i < _items.Count; i++)
-                    if (_items[i].GetVisiblity())
+                    if (_items[i].GetVisibility())
                         result.Add(_items[i]);
             }
 

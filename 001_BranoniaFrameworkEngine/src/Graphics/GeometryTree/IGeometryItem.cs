@@ -27,7 +27,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
         /// </summary>
         Int32 GeometryNodeId { get; set; }
 
-        Boolean GetVisiblity();
+        Boolean GetVisibility();
 
         #endregion
     }

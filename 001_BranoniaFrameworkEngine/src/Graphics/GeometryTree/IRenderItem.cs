@@ -14,7 +14,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
         /// <summary>
         /// Chooses the queue this item goes to, matching ICanvas.RenderQueue.
         /// </summary>
-        int RendeQueue { get; }
+        int RenderQueue { get; }
 
         #endregion
     }

@@ -10,7 +10,7 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
         void Clear();
         void Add(IRenderItem item);
         /// <summary>
-        /// i is the queue number taken from RendeQueue.
+        /// i is the queue number taken from RenderQueue.
         /// </summary>
         IRenderQueue GetRenderQueue(int i);
 

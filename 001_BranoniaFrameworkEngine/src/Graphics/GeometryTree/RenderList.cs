@@ -10,15 +10,15 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
     /// </summary>
     class RenderList:IRenderList
     {
-        public const int MaxQueueu = 1000;
+        public const int MaxQueue = 1000;
         
         private readonly float _size;
         private readonly int _depth;
         /// <summary>
-        /// Has MaxQueueu + 1 slots, so indices 0 to 1000 inclusive are valid. Any other RendeQueue
+        /// Has MaxQueue + 1 slots, so indices 0 to 1000 inclusive are valid. Any other RenderQueue
         /// value throws on Add.
         /// </summary>
-        private readonly RenderQueue[] _renderQueue = new RenderQueue[MaxQueueu + 1];
+        private readonly RenderQueue[] _renderQueue = new RenderQueue[MaxQueue + 1];
         private readonly List<RenderQueue> _existingQueue = new List<RenderQueue>();
 
         public RenderList(float size, int depth)
@@ -38,13 +38,13 @@ namespace Branonia.Framework.Engine.Graphics.GeometryTree
 
         public void Add(IRenderItem item)
         {
-            var queueuIndex = item.RendeQueue;
-            if (_renderQueue[queueuIndex] == null)
+            var queueIndex = item.RenderQueue;
+            if (_renderQueue[queueIndex] == null)
             {
-                _renderQueue[queueuIndex] = new RenderQueue(_size, _depth);
-                _existingQueue.Add(_renderQueue[queueuIndex]);
+                _renderQueue[queueIndex] = new RenderQueue(_size, _depth);
+                _existingQueue.Add(_renderQueue[queueIndex]);
             }
-            _renderQueue[queueuIndex].Add(item);
+            _renderQueue[queueIndex].Add(item);
         }
 
         /// <summary>

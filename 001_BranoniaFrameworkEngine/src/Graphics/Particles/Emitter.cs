@@ -58,7 +58,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 			IsExecuting = false
 		};
 
-		private bool _stoped = true;
+		private bool _stopped = true;
 
 		public Emitter()
 		{
@@ -120,7 +120,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		{
 			Executing = true;
 			_stopState.IsExecuting = false;
-			_stoped = false;
+			_stopped = false;
 			Particles = new List<Particle>();
 			RenderData = new SpriteBatchedVertex[Count * 4];
 			RenderIndices = new ushort[Count * 12];
@@ -138,7 +138,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		/// </summary>
 		public ScriptCommandState Stop()
 		{
-			_stopState.IsExecuting = !_stoped;
+			_stopState.IsExecuting = !_stopped;
 			return _stopState;
 		}
 
@@ -146,17 +146,17 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		{
 			_stopState.IsExecuting = false;
 			Executing = false;
-			_stoped = true;
+			_stopped = true;
 		}
 
 		public void Update(float timeDelta)
 		{
-			if (_stoped)
+			if (_stopped)
 			{
 				return;
 			}
 
-			var pc = 0;
+			var aliveCount = 0;
 			// Buffers are reallocated whenever the pool size differs from Count, so Count can
 			// change between frames.
 			if (Particles.Count != Count)
@@ -181,15 +181,15 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 			{
 				if (Update(timeDelta, Particles[i]))
 				{
-					pc++;
+					aliveCount++;
 				}
 			}
 
 			// Stop completes only after a full update in which no particle survived.
-			if (_stopState.IsExecuting && pc == 0)
+			if (_stopState.IsExecuting && aliveCount == 0)
 			{
 				_stopState.IsExecuting = false;
-				_stoped = true;
+				_stopped = true;
 				Executing = false;
 			}
 

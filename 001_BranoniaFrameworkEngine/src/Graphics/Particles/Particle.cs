@@ -14,7 +14,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		public Color StartColor;
 		public Color Color;
 
-		public float OneDiveLifeTime;
+		public float InverseLifeTime;
 		public float LifeTime;
 		public float Age;
 		public float AgePercent;
@@ -36,15 +36,15 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 			// particle never dies.
 			if (LifeTime > 0f)
 			{
-				OneDiveLifeTime = 1.0f / LifeTime;
+				InverseLifeTime = 1.0f / LifeTime;
 			}
 			else
 			{
-				OneDiveLifeTime = 0.0f;
+				InverseLifeTime = 0.0f;
 			}
 
 			SizeDiv2 = Size * 0.5f;
-			AgePercent = Age * OneDiveLifeTime;
+			AgePercent = Age * InverseLifeTime;
 			Die = AgePercent > 1.0f;
 			StartColor = Color;
 		}
@@ -52,7 +52,7 @@ namespace Branonia.Framework.Engine.Graphics.Particles
 		public void Update(float timeDelta)
 		{
 			Age = Age + timeDelta;
-			AgePercent = Age * OneDiveLifeTime;
+			AgePercent = Age * InverseLifeTime;
 			Die = AgePercent > 1.0f;
 			// Clamped so modifiers see AgePercent = 1 on the frame of death, not an overshoot.
 			if (Die)

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using Branonia.Framework.Engine.Serilization;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Objects.Models.Resources;
 

@@ -5,7 +5,7 @@ using Branonia.Framework.Mathematics.Geometry;
 using Branonia.Framework.Rendering;
 using System;
 using System.ComponentModel;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 
 namespace Branonia.Framework.Objects.Models.Abstracts
 {
@@ -45,9 +45,9 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 		[BrowsableAttribute(false)]
 		public Matrix[] Tranfsorms { get; protected set; }
 
-		private int _rendeQueue;
+		private int _renderQueue;
 		[BrowsableAttribute(false)]
-		public int RendeQueue { get { return (_rendeQueue); } }
+		public int RenderQueue { get { return (_renderQueue); } }
 
 		private Bounds _bounds = new Bounds();
 
@@ -88,7 +88,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 			}
 		}
 
-		public bool GetVisiblity()
+		public bool GetVisibility()
 		{
 			return (IsVisible); // устновлена ли видимость
 		}
@@ -148,7 +148,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
 		protected void UpdateRenderQueue()
 		{
-			_rendeQueue = ActualScene.RenderQueue;
+			_renderQueue = ActualScene.RenderQueue;
 		}
 
 		/// <summary>

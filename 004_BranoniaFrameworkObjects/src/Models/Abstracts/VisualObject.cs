@@ -1,5 +1,5 @@
 using Branonia.Framework.Engine;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Mathematics.Geometry;

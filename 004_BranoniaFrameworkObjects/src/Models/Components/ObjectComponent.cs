@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Resources;

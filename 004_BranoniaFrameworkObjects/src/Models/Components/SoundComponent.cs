@@ -66,7 +66,7 @@ namespace Branonia.Framework.Objects.Models.Components
                     ActualScene.RemoveUpdateObject(this);
                 }
             }
-            else if (_soundEffectInstance == null || _soundEffectInstance.IsStoped)
+            else if (_soundEffectInstance == null || _soundEffectInstance.IsStopped)
             {
                 _playState.IsExecuting = false;
                 ActualScene.RemoveUpdateObject(this);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Objects.Models.Abstracts;
 using System.ComponentModel;
 using System.Drawing.Design;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Objects.Models.Events;
 using Branonia.Framework.Objects.Models.Scenes;
 using Branonia.Framework.Resources;

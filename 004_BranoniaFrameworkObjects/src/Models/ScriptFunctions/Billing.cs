@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Script;
 using Branonia.Framework.Utilities;
 using Framework.Utilities.Billing;

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Reflection;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 
 namespace Branonia.Framework.Serialization
 {

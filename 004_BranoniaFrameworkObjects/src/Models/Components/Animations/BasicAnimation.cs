@@ -7,7 +7,7 @@ using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Abstracts;
 using Branonia.Framework.Objects.Models.Resources;
 using Branonia.Framework.Script;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 
 namespace Branonia.Framework.Objects.Models.Components.Animations
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Entities;

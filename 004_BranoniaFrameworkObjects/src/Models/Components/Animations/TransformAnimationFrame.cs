@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Localization;
 using Branonia.Framework.Mathematics;
 using Branonia.Framework.Objects.Models.Abstracts;

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Internal class for type convertions

@@ -1,6 +1,6 @@
 using System;
 
-namespace Branonia.Framework.Engine.Serilization.Attributes
+namespace Branonia.Framework.Engine.Serialization.Attributes
 {
     /// <summary>
     /// Add this attribute to properties that will not be serialized when saving the entity

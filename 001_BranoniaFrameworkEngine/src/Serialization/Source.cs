@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Same lookup as ObjectsSource, but over plain objects already unwrapped.

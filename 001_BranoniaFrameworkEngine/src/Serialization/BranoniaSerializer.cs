@@ -5,11 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Branonia.Framework.Engine.Serilization.Attributes;
+using Branonia.Framework.Engine.Serialization.Attributes;
 using Branonia.Framework.Serialization;
 using TypeInfo = Branonia.Framework.Serialization.TypeInfo;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     public class BranoniaSerializer
     {
@@ -74,21 +74,18 @@ namespace Branonia.Framework.Engine.Serilization
             var serializer = new BranoniaSerializer();
             var stream = new MemoryStream();
             serializer.Serialize(o, stream);
-            var stream2 = new MemoryStream(stream.ToArray());
-            var clone = serializer.Deserialize(stream2, true);
-            return clone;
+            return serializer.Deserialize(new MemoryStream(stream.ToArray()), true);
         }
 
         public static object CloneObjectLight(object o, IObjectsSource source, bool newId)
         {
             // The lite clone writes only the members. Identified sub-objects are written as their
             // Id and resolved through source, so the clone shares them instead of copying them.
-            var clone = Instance.Factory.Instanciate(o.GetType());
+            var clone = Instance.Factory.Instantiate(o.GetType());
             var serializer = new BranoniaSerializer();
             var stream = new MemoryStream();
             serializer.SerializePropertiesLite(o, stream);
-            var stream2 = new MemoryStream(stream.ToArray());
-            serializer.DeserializePropertiesLite(clone, stream2, source, newId);
+            serializer.DeserializePropertiesLite(clone, new MemoryStream(stream.ToArray()), source, newId);
 
             return clone;
         }
@@ -321,7 +318,7 @@ namespace Branonia.Framework.Engine.Serilization
                 "    {\r\n" +
                 "        public static void Register()\r\n" +
                 "        {\r\n" +
-                "            Branonia.Framework.Engine.Serilization.BranoniaSerializer.Instance.Factory.RegisterTypes(\r\n" +
+                "            Branonia.Framework.Engine.Serialization.BranoniaSerializer.Instance.Factory.RegisterTypes(\r\n" +
                 "                new []\r\n" +
                 "                {\r\n" +
                 types + "\r\n" +
@@ -421,33 +418,33 @@ namespace Branonia.Framework.Engine.Serilization
         {
             // Id must be a string property with both a getter and a setter. Otherwise a public
             // string field named Id is used, and null is returned when neither exists.
-            PropertyInfo pIdentify = value.GetType().GetProperties().FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
-            if (pIdentify != null && pIdentify.CanRead && pIdentify.CanWrite)
+            PropertyInfo idProperty = value.GetType().GetProperties().FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
+            if (idProperty != null && idProperty.CanRead && idProperty.CanWrite)
             {
-                return pIdentify.GetValue(value) as string;
+                return idProperty.GetValue(value) as string;
             }
 
-            FieldInfo fIdentify = value.GetType().GetFields().FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
-            if (fIdentify != null)
+            FieldInfo idField = value.GetType().GetFields().FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
+            if (idField != null)
             {
-                return fIdentify.GetValue(value) as string;
+                return idField.GetValue(value) as string;
             }
             return null;
         }
 
         public static void SetId(object value, string id)
         {
-            PropertyInfo pIdentify = value.GetType().GetProperties().FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
-            if (pIdentify != null && pIdentify.CanRead && pIdentify.CanWrite)
+            PropertyInfo idProperty = value.GetType().GetProperties().FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
+            if (idProperty != null && idProperty.CanRead && idProperty.CanWrite)
             {
-                pIdentify.SetValue(value, id);
+                idProperty.SetValue(value, id);
                 return;
             }
 
-            FieldInfo fIdentify = value.GetType().GetFields().FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
-            if (fIdentify != null)
+            FieldInfo idField = value.GetType().GetFields().FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
+            if (idField != null)
             {
-                fIdentify.SetValue(value, id);
+                idField.SetValue(value, id);
             }
         }
 
@@ -513,7 +510,7 @@ namespace Branonia.Framework.Engine.Serilization
                     }
 
                     FillTypesMap(type);
-                    var typeNode = new TypeIndexer(type, typeIndex, new TypeInfo(properties, FiltProperties(type.GetProperties()), fields, FiltFields(type.GetFields())) {HasId = hasId})
+                    var typeNode = new TypeIndexer(type, typeIndex, new TypeInfo(properties, FilterProperties(type.GetProperties()), fields, FilterFields(type.GetFields())) {HasId = hasId})
                     {
                         IsArray = isArray,
                         IsValueType = isValueType
@@ -575,7 +572,7 @@ namespace Branonia.Framework.Engine.Serilization
                     {
                         continue;
                     }
-                    object obj = typeNode.Type == null ? null : Factory.Instanciate(typeNode.Type);
+                    object obj = typeNode.Type == null ? null : Factory.Instantiate(typeNode.Type);
                     readObjects[i] = new ObjectIndexer(obj, index) { TypeIndex = typeIndex };
                     objectMap.Add(id, readObjects[i]);
                 }
@@ -602,15 +599,15 @@ namespace Branonia.Framework.Engine.Serilization
 
         public static PropertyInfo[] GetProperties(object o)
         {
-            return FiltProperties(o.GetType().GetProperties());
+            return FilterProperties(o.GetType().GetProperties());
         }
 
         public static FieldInfo[] GetFields(object o)
         {
-            return FiltFields(o.GetType().GetFields());
+            return FilterFields(o.GetType().GetFields());
         }
 
-        public static PropertyInfo[] FiltProperties(PropertyInfo[] properties)
+        public static PropertyInfo[] FilterProperties(PropertyInfo[] properties)
         {
             return
                 properties.Where(
@@ -628,7 +625,7 @@ namespace Branonia.Framework.Engine.Serilization
                     }).ToArray();
         }
 
-        public static FieldInfo[] FiltFields(FieldInfo[] properties)
+        public static FieldInfo[] FilterFields(FieldInfo[] properties)
         {
             return
                 properties.Where(
@@ -646,7 +643,7 @@ namespace Branonia.Framework.Engine.Serilization
         private void FillTypesMap(Type type)
         {
             // Delegates and interfaces are never registered, so WriteSubObject and Serialize rely
-            // on such members having been filtered out by FiltProperties and FiltFields.
+            // on such members having been filtered out by FilterProperties and FilterFields.
             if (_typesMap.ContainsKey(GetTypeName(type)))
             {
                 return;
@@ -660,8 +657,8 @@ namespace Branonia.Framework.Engine.Serilization
                 return;
             }
 
-            PropertyInfo[] properties = FiltProperties(type.GetProperties());
-            FieldInfo[] fields = FiltFields(type.GetFields());
+            PropertyInfo[] properties = FilterProperties(type.GetProperties());
+            FieldInfo[] fields = FilterFields(type.GetFields());
 
             // The type is added before its member types are visited, so self-referencing or
             // mutually referencing types stop at the ContainsKey check. Its index equals the map
@@ -823,7 +820,7 @@ namespace Branonia.Framework.Engine.Serilization
 
             Marshal.Copy(buffer, 0, handle, buffer.Length);
 
-            object obj = Instance.Factory.Instanciate(type);
+            object obj = Instance.Factory.Instantiate(type);
 
             // If the stored length no longer matches the marshalled size of the type, the
             // factory's new instance is returned instead of the stored bytes.
@@ -841,13 +838,13 @@ namespace Branonia.Framework.Engine.Serilization
         {
             Type type = value.GetType();
 
-            PropertyInfo[] properties = FiltProperties(type.GetProperties());
+            PropertyInfo[] properties = FilterProperties(type.GetProperties());
             foreach (PropertyInfo info in properties)
             {
                 WriteSubObjectLite(info.GetValue(value), writer, objects);
             }
 
-            FieldInfo[] fields = FiltFields(type.GetFields());
+            FieldInfo[] fields = FilterFields(type.GetFields());
             foreach (FieldInfo info in fields)
             {
                 WriteSubObjectLite(info.GetValue(value), writer, objects);
@@ -936,20 +933,20 @@ namespace Branonia.Framework.Engine.Serilization
             }
             else
             {
-                PropertyInfo[] properties = FiltProperties(type.GetProperties());
-                FieldInfo[] fields = FiltFields(type.GetFields());
+                PropertyInfo[] properties = FilterProperties(type.GetProperties());
+                FieldInfo[] fields = FilterFields(type.GetFields());
 
-                PropertyInfo pIdentify = properties.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
-                if (pIdentify == null)
+                PropertyInfo idProperty = properties.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
+                if (idProperty == null)
                 {
-                    FieldInfo fIdentify = fields.FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
-                    if (fIdentify == null)
+                    FieldInfo idField = fields.FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
+                    if (idField == null)
                     {
                         WritePropertiesLite(value, writer, objs);
                     }
                     else
                     {
-                        string id = (string)fIdentify.GetValue(value);
+                        string id = (string)idField.GetValue(value);
                         // Only the first object seen for each Id is kept in objs. The stream holds
                         // only the Id, so the reader must get an objects source able to resolve
                         // it.
@@ -962,7 +959,7 @@ namespace Branonia.Framework.Engine.Serilization
                 }
                 else
                 {
-                    string id = (string)pIdentify.GetValue(value);
+                    string id = (string)idProperty.GetValue(value);
                     if (!objs.ContainsKey(id))
                     {
                         objs.Add(id, value);
@@ -1058,7 +1055,7 @@ namespace Branonia.Framework.Engine.Serilization
 
         private void ReadObjectPropertiesLite(object o, IBranoniaReader reader, IObjectsSource objectsSource, bool newIds = false)
         {
-            PropertyInfo[] properties = FiltProperties(o.GetType().GetProperties());
+            PropertyInfo[] properties = FilterProperties(o.GetType().GetProperties());
             foreach (PropertyInfo info in properties)
             {
                 object obj = ReadSubObjectLite(reader, objectsSource);
@@ -1069,7 +1066,7 @@ namespace Branonia.Framework.Engine.Serilization
                 }
             }
 
-            FieldInfo[] fields = FiltFields(o.GetType().GetFields());
+            FieldInfo[] fields = FilterFields(o.GetType().GetFields());
             foreach (FieldInfo info in fields)
             {
                 object obj = ReadSubObjectLite(reader, objectsSource);
@@ -1133,16 +1130,16 @@ namespace Branonia.Framework.Engine.Serilization
                 // stored only when the array could be made, and the children are read either way
                 // to keep the stream aligned.
                 object obj = indexer.Type == null ? null : Activator.CreateInstance(indexer.Type, new object[] {( int) length});
-                var objects2 = obj as Array;
+                var array = obj as Array;
 
                 for (ulong i = 0; i < length; i++)
                 {
                     object child = ReadSubObject(reader, types, objects, generateNewIds);
-                    if (objects2 != null)
-                        objects2.SetValue(child, (long) i);
+                    if (array != null)
+                        array.SetValue(child, (long) i);
                 }
 
-                return objects2;
+                return array;
             }
 
             {
@@ -1152,7 +1149,7 @@ namespace Branonia.Framework.Engine.Serilization
                 {
                     ulong length = reader.ReadUInt64();
 
-                    object obj = Factory.Instanciate(indexer.Type);
+                    object obj = Factory.Instantiate(indexer.Type);
                     var list = obj as IList;
 
                     for (ulong i = 0; i < length; i++)
@@ -1168,7 +1165,7 @@ namespace Branonia.Framework.Engine.Serilization
                 {
                     ulong length = reader.ReadUInt64();
 
-                    object obj = Factory.Instanciate(indexer.Type);
+                    object obj = Factory.Instantiate(indexer.Type);
                     var list = obj as IDictionary;
 
                     for (ulong i = 0; i < length; i++)
@@ -1211,8 +1208,7 @@ namespace Branonia.Framework.Engine.Serilization
                     return null;
                 }
 
-                object result = BytesToStruct(buffer, indexer.Type);
-                return result;
+                return BytesToStruct(buffer, indexer.Type);
             }
 
             // Objects that have an Id are stored once in the object table. Here only their table
@@ -1223,11 +1219,11 @@ namespace Branonia.Framework.Engine.Serilization
                 return objects[index].Value;
             }
 
-            object result2 = indexer.Type == null ? null : Factory.Instanciate(indexer.Type);
+            object instance = indexer.Type == null ? null : Factory.Instantiate(indexer.Type);
 
-            ReadObjectProperties(result2, reader, types, objects, indexer, generateNewIds);
+            ReadObjectProperties(instance, reader, types, objects, indexer, generateNewIds);
 
-            return result2;
+            return instance;
         }
 
         private object ReadSubObjectLite(IBranoniaReader reader, IObjectsSource objectsSource)
@@ -1264,7 +1260,7 @@ namespace Branonia.Framework.Engine.Serilization
                 {
                     ulong length = reader.ReadUInt64();
 
-                    object obj = ObjectsFactory.Instance.Instanciate(type);
+                    object obj = ObjectsFactory.Instance.Instantiate(type);
                     var list = obj as IList;
 
                     for (ulong i = 0; i < length; i++)
@@ -1280,7 +1276,7 @@ namespace Branonia.Framework.Engine.Serilization
                 {
                     ulong length = reader.ReadUInt64();
 
-                    object obj = ObjectsFactory.Instance.Instanciate(type);
+                    object obj = ObjectsFactory.Instance.Instantiate(type);
                     var list = obj as IDictionary;
 
                     for (ulong i = 0; i < length; i++)
@@ -1310,18 +1306,18 @@ namespace Branonia.Framework.Engine.Serilization
                 return BytesToStruct(buffer, type);
             }
 
-            PropertyInfo[] properties = FiltProperties(type.GetProperties());
-            FieldInfo[] fields = FiltFields(type.GetFields());
+            PropertyInfo[] properties = FilterProperties(type.GetProperties());
+            FieldInfo[] fields = FilterFields(type.GetFields());
 
-            PropertyInfo pIdentify = properties.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
-            if (pIdentify == null)
+            PropertyInfo idProperty = properties.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
+            if (idProperty == null)
             {
-                FieldInfo fIdentify = fields.FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
-                if (fIdentify == null)
+                FieldInfo idField = fields.FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));
+                if (idField == null)
                 {
-                    object result2 = Factory.Instanciate(type);
-                    ReadObjectPropertiesLite(result2, reader, objectsSource);
-                    return result2;
+                    object instance = Factory.Instantiate(type);
+                    ReadObjectPropertiesLite(instance, reader, objectsSource);
+                    return instance;
                 }
                 else
                 {

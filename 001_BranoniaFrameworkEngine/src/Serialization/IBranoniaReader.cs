@@ -1,6 +1,6 @@
 using System;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Reads values in the order IBranoniaWriter wrote them.

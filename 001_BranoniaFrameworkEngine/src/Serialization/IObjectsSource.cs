@@ -1,4 +1,4 @@
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Looks up already loaded objects by their string id.

@@ -1,14 +1,14 @@
 using System;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Creates objects from type names while loading.
     /// </summary>
     public interface IObjectsFactory
     {
-        Object Instanciate(Type type);
-        Object Instanciate(string typeName);
+        Object Instantiate(Type type);
+        Object Instantiate(string typeName);
 
         string GetTypeName(Type type);
         Type GetTypeValue(string typeName);

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Branonia.Framework.Engine.Serilization;
+using Branonia.Framework.Engine.Serialization;
 using Branonia.Framework.Serialization;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Resolves ids against indexed objects, handing out the wrapped value rather than the indexer.

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Little-endian numbers, one byte a boolean, strings as UTF-8 after their length. Disposing

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Instance factory for objects
@@ -30,7 +30,7 @@ namespace Branonia.Framework.Engine.Serilization
         /// </summary>
         /// <param name="type"></param>
         /// <returns></returns>
-        public object Instanciate(Type type)
+        public object Instantiate(Type type)
         {
             // Unregistered types fall back to Activator, which needs a public parameterless
             // constructor.
@@ -46,7 +46,7 @@ namespace Branonia.Framework.Engine.Serilization
         /// </summary>
         /// <param name="typeName"></param>
         /// <returns></returns>
-        public object Instanciate(string typeName)
+        public object Instantiate(string typeName)
         {
             // Registered names take priority; otherwise the name is resolved as a type name and
             // null is returned if it cannot be found.

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-namespace Branonia.Framework.Engine.Serilization
+namespace Branonia.Framework.Engine.Serialization
 {
     /// <summary>
     /// Reads what BranoniaBinaryWriter writes. Disposing leaves the stream open for its owner.
