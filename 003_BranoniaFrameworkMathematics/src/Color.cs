@@ -360,7 +360,7 @@ namespace Branonia.Framework.Mathematics
 		/// <summary>
 		/// Alpha defaults to 255, giving an opaque colour.
 		/// </summary>
-		public Color(byte r, byte g, byte b) : this(r,g,b,(byte)255)
+		public Color(byte r, byte g, byte b) : this(r,g,b,255)
 		{
 			
 		}

@@ -84,9 +84,7 @@ namespace Branonia.Framework.Mathematics
 		public static bool Equal(float a, float b, float epsilon = EqualEpsilon)
 		{
 			// The test is strict, so a difference exactly equal to epsilon counts as not equal.
-			bool res = a - b < epsilon && a - b > -epsilon;
-
-			return res;
+			return a - b < epsilon && a - b > -epsilon;
 		}
 
 		public static float Log10(float v)

@@ -33,19 +33,19 @@ namespace Branonia.Framework.Mathematics.Geometry
 		{
 			for (var i = 0; i < _planes.Length; i++)
 			{
-				var sid = false;
+				var anyInside = false;
 				foreach (var v in polyline)
 				{
 					// A point is inside when the plane equation is strictly positive, so points
 					// lying exactly on a plane count as outside.
 					if (_planes[i].A * v.X + _planes[i].B * v.Y + _planes[i].C * v.Z + _planes[i].D > 0.0f)
 					{
-						sid = true;
+						anyInside = true;
 						break;
 					}
 				}
 
-				if (!sid)
+				if (!anyInside)
 					return false;
 			}
 
