@@ -27,7 +27,7 @@ namespace Branonia.Framework.Objects
         /// Keyed by exact model type; each list holds one entry per graphics manager and renderer
         /// pair.
         /// </summary>
-        private readonly Dictionary<Type, List<RendrerContainer>> _renderers = new Dictionary<Type, List<RendrerContainer>>();
+        private readonly Dictionary<Type, List<RendererContainer>> _renderers = new Dictionary<Type, List<RendererContainer>>();
         /// <summary>
         /// One context is reused for every render call, so its fields are overwritten each time and
         /// must not be held past a call.
@@ -83,12 +83,12 @@ namespace Branonia.Framework.Objects
         /// </summary>
         public void RegisterObjectRenderer(Type modelType, IObjectRenderer renderer, GraphicsManager graphicsManager)
         {
-            var list = _renderers.GetOrAdd(modelType, () => new List<RendrerContainer>());
+            var list = _renderers.GetOrAdd(modelType, () => new List<RendererContainer>());
             var item = list.FirstOrDefault(t => t.GraphicsManager == graphicsManager && t.ObjectRenderer == renderer);
             if (item != null)
                 return;
 
-            list.Add(new RendrerContainer(graphicsManager, renderer));
+            list.Add(new RendererContainer(graphicsManager, renderer));
         }
         public void UpdateTransform(Models.Abstracts.VisualObject model)
         {
@@ -227,7 +227,7 @@ namespace Branonia.Framework.Objects
         /// <summary>
         /// The filter argument is not consulted; every container of every renderer is freed.
         /// </summary>
-        public void RemoveaAllRenderResources(Func<Models.Abstracts.VisualObject, bool> l = null)
+        public void RemoveAllRenderResources(Func<Models.Abstracts.VisualObject, bool> l = null)
         {
             foreach (var type in _renderers)
             {
@@ -316,14 +316,14 @@ namespace Branonia.Framework.Objects
     #endregion
 
 
-    public class RendrerContainer
+    public class RendererContainer
     {
         public GraphicsManager GraphicsManager;
         public IObjectRenderer ObjectRenderer;
 
         public Dictionary<string, ObjectContainer> ObjectsContainers = new Dictionary<string, ObjectContainer>();
 
-        public RendrerContainer(GraphicsManager graphicsManager, IObjectRenderer objectRenderer)
+        public RendererContainer(GraphicsManager graphicsManager, IObjectRenderer objectRenderer)
         {
             GraphicsManager = graphicsManager;
             ObjectRenderer = objectRenderer;

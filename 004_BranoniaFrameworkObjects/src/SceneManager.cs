@@ -60,7 +60,7 @@ namespace Branonia.Framework.Objects
         {
             _graphicsManager = graphicsManager;
             _renderersManager = renderersManager;
-            _typeToAdapter.Add(typeof (Skeleton), typeof(Adapters.SpineSkeletonAdater));
+            _typeToAdapter.Add(typeof (Skeleton), typeof(Adapters.SpineSkeletonAdapter));
             Content = new ContentBundle(_graphicsManager, contentPath);
             _graphicsManager.RenderEngine.SetContent(Content);
 
@@ -128,11 +128,11 @@ namespace Branonia.Framework.Objects
                 }
             // The splash above keeps animating during loading even while no scene is set yet.
             if (Scene == null) return;
-            int additinalScriptsCount = 0, additinalUpdateObjectsCount = 0;
+            int additionalScriptsCount = 0, additionalUpdateObjectsCount = 0;
 
-            int additinalUpdateLayersObjectsCount = 0, additinalOneTimeUpdateLayersObjectsCount = 0;
-            int additinalObjectsChanged = 0,
-                additinalObjectsTransformChanged = 0;
+            int additionalUpdateLayersObjectsCount = 0, additionalOneTimeUpdateLayersObjectsCount = 0;
+            int additionalObjectsChanged = 0,
+                additionalObjectsTransformChanged = 0;
             var gameScene = Scene as GameScene;
             // The GUI is updated before the pause and loading checks, so it keeps running while
             // the scene is paused or still loading. Its per-frame counters are reset first and
@@ -142,17 +142,17 @@ namespace Branonia.Framework.Objects
                 var gui = gameScene.Gui;
                 if (gui != null)
                 {
-                    additinalScriptsCount = gui.ScriptsCount;
-                    additinalUpdateObjectsCount = gui.UpdateObjectsCount;
+                    additionalScriptsCount = gui.ScriptsCount;
+                    additionalUpdateObjectsCount = gui.UpdateObjectsCount;
                     gui.UpdateLayersObjectsCount = 0;
                     gui.OneTimeUpdateLayersObjectsCount = 0;
                     gui.ObjectsChanged = 0;
                     gui.ObjectsTransformChanged = 0;
                     gui.Update(timeDelta);
-                    additinalUpdateLayersObjectsCount = gui.UpdateLayersObjectsCount;
-                    additinalOneTimeUpdateLayersObjectsCount = gui.OneTimeUpdateLayersObjectsCount;
-                    additinalObjectsChanged = gui.ObjectsChanged;
-                    additinalObjectsTransformChanged = gui.ObjectsTransformChanged;
+                    additionalUpdateLayersObjectsCount = gui.UpdateLayersObjectsCount;
+                    additionalOneTimeUpdateLayersObjectsCount = gui.OneTimeUpdateLayersObjectsCount;
+                    additionalObjectsChanged = gui.ObjectsChanged;
+                    additionalObjectsTransformChanged = gui.ObjectsTransformChanged;
                 }
             }
 
@@ -160,8 +160,8 @@ namespace Branonia.Framework.Objects
             // music fade, and the statistics are left as they were.
             if (Scene.IsPaused) return;
             if (!_scriptMachineDone) return;
-            Statistics.Instance.Update.ObjectsUpdating = Scene.UpdateObjectsCount + additinalUpdateObjectsCount;
-            Statistics.Instance.Update.ScriptsExecutiong = Scene.ScriptsCount + additinalScriptsCount;
+            Statistics.Instance.Update.ObjectsUpdating = Scene.UpdateObjectsCount + additionalUpdateObjectsCount;
+            Statistics.Instance.Update.ScriptsExecuting = Scene.ScriptsCount + additionalScriptsCount;
             Scene.UpdateLayersObjectsCount = 0;
             Scene.OneTimeUpdateLayersObjectsCount = 0;
             Scene.ObjectsChanged = 0;
@@ -170,10 +170,10 @@ namespace Branonia.Framework.Objects
             // Music fades only advance on frames where the scene itself updates, so a pause also
             // holds a cross-fade where it is.
             UpdateMusic(timeDelta);
-            Statistics.Instance.Update.LayerObjectsUpdating = Scene.UpdateLayersObjectsCount + additinalUpdateLayersObjectsCount;
-            Statistics.Instance.Update.OneTimeLayerObjectsUpdating = Scene.OneTimeUpdateLayersObjectsCount + additinalOneTimeUpdateLayersObjectsCount;
-            Statistics.Instance.Update.ObjectsChanged = Scene.ObjectsChanged + additinalObjectsChanged;
-            Statistics.Instance.Update.ObjectsChangeTransform = Scene.ObjectsTransformChanged + additinalObjectsTransformChanged;
+            Statistics.Instance.Update.LayerObjectsUpdating = Scene.UpdateLayersObjectsCount + additionalUpdateLayersObjectsCount;
+            Statistics.Instance.Update.OneTimeLayerObjectsUpdating = Scene.OneTimeUpdateLayersObjectsCount + additionalOneTimeUpdateLayersObjectsCount;
+            Statistics.Instance.Update.ObjectsChanged = Scene.ObjectsChanged + additionalObjectsChanged;
+            Statistics.Instance.Update.ObjectsChangeTransform = Scene.ObjectsTransformChanged + additionalObjectsTransformChanged;
 
         }
 
@@ -304,11 +304,11 @@ namespace Branonia.Framework.Objects
                     // Render resources owned by the previous scene and its GUI are released only
                     // after the splash is visible. This means the screen is never blank between
                     // scenes.
-                    _renderersManager.RemoveaAllRenderResources(o => o.ActualScene == PrevScene);
+                    _renderersManager.RemoveAllRenderResources(o => o.ActualScene == PrevScene);
                     var prevGameScene = PrevScene as GameScene;
                     if (prevGameScene != null)
                     {
-                        _renderersManager.RemoveaAllRenderResources(o => o.ActualScene == prevGameScene.Gui);
+                        _renderersManager.RemoveAllRenderResources(o => o.ActualScene == prevGameScene.Gui);
                     }
 
 
@@ -615,7 +615,7 @@ namespace Branonia.Framework.Objects
                         ScriptMachine.Commands.Add(new NativeAsyncCommand(() => splash.Start.Rise(splash)));
                 // Only PrevScene's resources are freed here; the GUI of a previous game scene is
                 // not included.
-                ScriptMachine.Commands.Add(new NativeCommand(() => _renderersManager.RemoveaAllRenderResources(o => o.ActualScene == PrevScene)));
+                ScriptMachine.Commands.Add(new NativeCommand(() => _renderersManager.RemoveAllRenderResources(o => o.ActualScene == PrevScene)));
 
                 ScriptMachine.Commands.Add(new RenderObjectCommand(this));
 
@@ -666,7 +666,7 @@ namespace Branonia.Framework.Objects
         {
             // Null drops every render resource, not just this scene's. The scene, its layers and
             // the GUI are then rendered again from scratch.
-            _renderersManager.RemoveaAllRenderResources(null);
+            _renderersManager.RemoveAllRenderResources(null);
             Render(Scene.Camera);
             foreach (var layer in Scene.Layers)
             {
@@ -795,11 +795,11 @@ namespace Branonia.Framework.Objects
                 // A drop counts as accepted when no receivers are listed, or when the draggable
                 // collides with at least one named receiver. Each receiver name must resolve to an
                 // object in the scene.
-                var dragokination = true;
+                var dropAccepted = true;
             
                 if (Draggable.DragReceivers.Count  > 0)
                 {
-                    dragokination = false;
+                    dropAccepted = false;
 
                     foreach (DragReceiver receiver in 
                         Draggable.DragReceivers)
@@ -807,14 +807,14 @@ namespace Branonia.Framework.Objects
                         var receiverObject = Scene.FindObjectByName(receiver.ObjectName);
                         this.Draggable.UpdateCollider();
                         receiverObject.UpdateCollider();
-                        if (this.Draggable.Collider.HasColision(receiverObject.Collider))
+                        if (this.Draggable.Collider.HasCollision(receiverObject.Collider))
                         {
-                            dragokination = true;
+                            dropAccepted = true;
                         }
                     }
                 }
             
-                if (!dragokination)
+                if (!dropAccepted)
                 {
                     if (this.Draggable.BackAfterDrag)
                     {
@@ -869,15 +869,15 @@ namespace Branonia.Framework.Objects
             // Hit controls are kept in pick order, stopping at the first visible, interactive
             // control that is not PassThrough. This way a blocking control hides the ones after
             // it.
-            var struCode = controlsHash.Where(o => o is VisualControl).Select(o => o as VisualControl).ToArray();
+            var controls = controlsHash.Where(o => o is VisualControl).Select(o => o as VisualControl).ToArray();
 
-            var struCodeResult = new List<VisualControl>();
+            var hitControls = new List<VisualControl>();
 
-            foreach (var @control in struCode)
+            foreach (var @control in controls)
             {
                 if ((control.IsVisible) && (control.IsInteractive))
                 {
-                    struCodeResult.Add(control);
+                    hitControls.Add(control);
                     if (!control.PassThrough)
                     {
                         break;
@@ -893,7 +893,7 @@ namespace Branonia.Framework.Objects
                 return;
             }
 
-            struCode = struCodeResult.ToArray();
+            controls = hitControls.ToArray();
 
 
             // The touch point is set to the depth of the scene origin before it is converted to
@@ -902,7 +902,7 @@ namespace Branonia.Framework.Objects
 
             var currentPoint = camera.ViewPortToScene(positionWindow);
 
-            foreach (VisualControl control in struCode)
+            foreach (VisualControl control in controls)
             {
                 if ((control.IsInteractive) && (control.IsVisible))
                 {
@@ -1024,19 +1024,19 @@ namespace Branonia.Framework.Objects
             // An IAdaptive model with no adapter gets one created from _typeToAdapter when its
             // exact runtime type is listed there. Subclasses are not matched.
             model.Scene.ObjectsChanged++;
-            var adaptoDDed = model as IAdaptive;
-            if (adaptoDDed != null)
+            var adaptive = model as IAdaptive;
+            if (adaptive != null)
             {
-                var adapter = adaptoDDed.GetAdapter();
+                var adapter = adaptive.GetAdapter();
                 if (adapter == null)
                 {
-                    Type modeDType = model.GetType();
-                    if (this._typeToAdapter.ContainsKey(modeDType))
+                    Type modelType = model.GetType();
+                    if (this._typeToAdapter.ContainsKey(modelType))
                     {
-                        Type adapterType = this._typeToAdapter[modeDType];
-                        var adaptero = (ISceneManagerAdapter)Activator.CreateInstance(adapterType);
-                        adaptero.SceneManager = this;
-                        adaptoDDed.SetAdapter(adaptero);
+                        Type adapterType = this._typeToAdapter[modelType];
+                        var newAdapter = (ISceneManagerAdapter)Activator.CreateInstance(adapterType);
+                        newAdapter.SceneManager = this;
+                        adaptive.SetAdapter(newAdapter);
                     }
                 }
             }

@@ -58,7 +58,7 @@ namespace Branonia.Framework.Utilities
 
         public int ObjectsUpdating { get; set; }
 
-        public int ScriptsExecutiong { get; set; }
+        public int ScriptsExecuting { get; set; }
 
         public int ObjectsChangeTransform { get; set; }
 

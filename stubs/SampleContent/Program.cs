@@ -84,7 +84,7 @@ namespace SampleContent
             Directory.CreateDirectory(folder);
             using (var stream = File.Create(Path.Combine(folder, "package.pkg")))
                 BranoniaSerializer.Instance.Serialize(package, stream);
-            foreach (var resource in package.GetAllResporces())
+            foreach (var resource in package.GetAllResources())
             {
                 if (resource is ResourceImage)
                     File.Copy(Path.Combine(AppContext.BaseDirectory, "blank.png"), Path.Combine(folder, resource.ResourceFile + ".png"), true);

@@ -10,7 +10,7 @@ namespace Branonia.Framework.Objects.Models
 	{
 		public abstract Bounds GetBounds();
 
-		public abstract bool HasColision(Collider collider);
+		public abstract bool HasCollision(Collider collider);
 
 		/// <summary>
 		/// Empty colliders hold no geometry and are left out when colliders are merged.

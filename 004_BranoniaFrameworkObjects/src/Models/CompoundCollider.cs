@@ -31,11 +31,11 @@ namespace Branonia.Framework.Objects.Models
 		/// <summary>
 		/// This returns true on the first overlapping part. With no parts it always returns false.
 		/// </summary>
-		public override bool HasColision(Collider collider)
+		public override bool HasCollision(Collider collider)
 		{
 			foreach (var c in SubColliders)
 			{
-				if (c.HasColision(collider))
+				if (c.HasCollision(collider))
 					return true;
 			}
 

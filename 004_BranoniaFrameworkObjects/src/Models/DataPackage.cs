@@ -51,11 +51,11 @@ namespace Branonia.Framework.Objects.Models {
         /// package's lists.
         /// </summary>
         public List<BasicScene> GetAllScenes() {
-            var sc = new List<BasicScene>();
-            sc.AddRange(SplashScenes);
-            sc.AddRange(GuiScenes);
-            sc.AddRange(Scenes);
-            return sc;
+            var scenes = new List<BasicScene>();
+            scenes.AddRange(SplashScenes);
+            scenes.AddRange(GuiScenes);
+            scenes.AddRange(Scenes);
+            return scenes;
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace Branonia.Framework.Objects.Models {
             Resources.Foreach(action);
         }
 
-        public List<Resource> GetAllResporces() {
+        public List<Resource> GetAllResources() {
             var list = new List<Resource>();
-            Resources.AddResporces(list);
+            Resources.AddResources(list);
             return list;
         }
 

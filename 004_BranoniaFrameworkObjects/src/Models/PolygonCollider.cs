@@ -25,7 +25,7 @@ namespace Branonia.Framework.Objects.Models
 					var a = polygon[i];
 					var b = polygon[j];
 
-					if (Vector.EqualXY(a, b, 1e-08f))
+					if (Vector.EqualXY(a, b, MathF.EqualEpsilon))
 					{
 						return;
 					}

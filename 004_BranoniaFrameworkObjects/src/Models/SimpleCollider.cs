@@ -10,16 +10,16 @@ namespace Branonia.Framework.Objects.Models
 		internal abstract b2Shape Shape { get; }
 
 
-		public override bool HasColision(Collider collider)
+		public override bool HasCollision(Collider collider)
 		{
 		
 			// A non-simple collider, such as a compound one, is asked to test against this shape,
 			// so either argument order works.
 			if (collider is SimpleCollider)
-				return HasColision((SimpleCollider)collider);
-			return collider.HasColision(this);
+				return HasCollision((SimpleCollider)collider);
+			return collider.HasCollision(this);
 		}
-		public bool HasColision(SimpleCollider collider)
+		public bool HasCollision(SimpleCollider collider)
 		{
 			// Identity transforms are used because vertices are already stored in final
 			// coordinates.

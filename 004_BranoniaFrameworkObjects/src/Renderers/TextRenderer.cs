@@ -44,8 +44,8 @@ namespace Branonia.Framework.Objects.Renderers
             // overflow the buffers.
             var vertexBuffer = new RenderVertex[fs.Chars.Count * 4];
             var indexBuffer = new ushort[fs.Chars.Count * 6];
-            var pptCount = 0;
-            var pitCount = 0;
+            var vertexCount = 0;
+            var indexCount = 0;
             var image = fs.Chars[0].Image;
 
             foreach (var resourceChar in fs.Chars)
@@ -54,20 +54,20 @@ namespace Branonia.Framework.Objects.Renderers
                 {
                     // Each character's indexes are offset by the vertices already written, so they
                     // point into the shared buffer.
-                    indexBuffer[pitCount] = (ushort)(pptCount + resourceChar.Indexes[i]);
-                    pitCount += 1;
+                    indexBuffer[indexCount] = (ushort)(vertexCount + resourceChar.Indexes[i]);
+                    indexCount += 1;
                 }
                 for (int i = 0; i < resourceChar.PositionVertices.Length; i++)
                 {
-                    vertexBuffer[pptCount].Position = resourceChar.PositionVertices[i];
+                    vertexBuffer[vertexCount].Position = resourceChar.PositionVertices[i];
 
                     // Character color is multiplied by the item color and premultiplied before
                     // packing.
-                    vertexBuffer[pptCount].Color = (resourceChar.Color * item.Color).Premul().Value;
+                    vertexBuffer[vertexCount].Color = (resourceChar.Color * item.Color).Premul().Value;
                    
-                    vertexBuffer[pptCount].TextureX = resourceChar.TextureVertices[i].X;
-                    vertexBuffer[pptCount].TextureY = resourceChar.TextureVertices[i].Y;
-                    pptCount++;
+                    vertexBuffer[vertexCount].TextureX = resourceChar.TextureVertices[i].X;
+                    vertexBuffer[vertexCount].TextureY = resourceChar.TextureVertices[i].Y;
+                    vertexCount++;
                 }
 
                 // When a character uses a different image the batch is abandoned and every

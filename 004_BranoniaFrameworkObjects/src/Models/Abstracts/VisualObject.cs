@@ -772,7 +772,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
         /// <summary>
         /// The same container is never buffered twice. Only containers with RiseEvents schedule
-        /// ApplyAnimiation on the scene, so this needs a non-null Scene in that case.
+        /// ApplyAnimation on the scene, so this needs a non-null Scene in that case.
         /// </summary>
         public void PushAnimation(AnimationContainer container)
         {
@@ -783,7 +783,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
             if (container.RiseEvents)
             {
-                Scene.AddOneTimeAction(ApplyAnimiation);
+                Scene.AddOneTimeAction(ApplyAnimation);
             }
         }
 
@@ -793,7 +793,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
         /// entries add their offsets into a fresh transform that replaces _animationTransform.
         /// Colours are multiplied together, starting from white. The buffer is always emptied.
         /// </summary>
-        public void ApplyAnimiation()
+        public void ApplyAnimation()
         {
             if (_animationBuffer.Count == 0)
                 return;
@@ -953,7 +953,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
             // animation never moves the object in depth.
             _animationTransform.PositionZ = 0;
 
-            ObjectTransform tr = new ObjectTransform()
+            ObjectTransform transform = new ObjectTransform()
             {
                 Pivot = Transform.Pivot + _animationTransform.Pivot,
                 Scale = Transform.Scale * _animationTransform.Scale,
@@ -963,12 +963,12 @@ namespace Branonia.Framework.Objects.Models.Abstracts
 
             Matrix result;
             if (Parent == null)
-                result = tr.ToMatrix();
+                result = transform.ToMatrix();
             else
                 if (Parent.OptimizeTransform && optimize != false)
-                    result = tr.ToMatrix();
+                    result = transform.ToMatrix();
                 else
-                    result = tr.ToMatrix() * Parent.GetFullTransform(useAnchors, optimize);
+                    result = transform.ToMatrix() * Parent.GetFullTransform(useAnchors, optimize);
 
             return result;
         }

@@ -6,7 +6,7 @@ namespace Branonia.Framework.Objects.Models.Entities {
 		/// Sets the blend time used when switching from one named animation to another.
 		/// </summary>
 		void SetMix(string from, string to, float duration);
-		void Load(ResourceSkeletonAnimation sceletonResource);
+		void Load(ResourceSkeletonAnimation skeletonResource);
 		void Apply(Skeleton model);
 	}
 }

@@ -142,7 +142,7 @@ namespace Branonia.Framework.Objects.Models.Entities
             Indices = null;
 	        // Vertices and Indices are cleared only when a new layout is built, so they stay as
 	        // they were when the font or text is null.
-	        _fontString = _font.BuildHml(Text, LineWidth, LineHeight, Spacing);
+	        _fontString = _font.BuildHtml(Text, LineWidth, LineHeight, Spacing);
 	    }
 
 	    protected override Collider GetCollider()
@@ -221,15 +221,15 @@ namespace Branonia.Framework.Objects.Models.Entities
 
             // Every glyph is drawn with the texture of the first character, so all glyphs must
             // come from one page image.
-            ResourceImage ri = fs.Chars[0].Image;
+            ResourceImage image = fs.Chars[0].Image;
 
             Matrix m = GetFullTransform();
 
             SetSpriteBatchItems(new Engine.Graphics.GeometryTree.BatchItem[fs.Chars.Count]);
 
             // The second argument is true only while the object belongs to a splash scene.
-            Texture texture = renderEngine.GetTexture(ri.ResourceFile, ActualScene is Scenes.SplashScene);
-            bool isHiLight = IsHighLighted;
+            Texture texture = renderEngine.GetTexture(image.ResourceFile, ActualScene is Scenes.SplashScene);
+            bool highlighted = IsHighLighted;
 
             Bounds bounds = new Bounds();
 
@@ -257,7 +257,7 @@ namespace Branonia.Framework.Objects.Models.Entities
 
                             (fontStringChar.Color*objectColor).Value,
                             fontStringChar.TextureVertices[j].X,
-                            fontStringChar.TextureVertices[j].Y, isHiLight);
+                            fontStringChar.TextureVertices[j].Y, highlighted);
 
                     // Bounds grow over the transformed vertices of all glyphs, giving the
                     // scene-space box passed to SetBounds.

@@ -124,7 +124,7 @@ namespace Branonia.Framework.Objects.Models.Events
         #endregion
         #region Properties Helper
         // Генератор авто-компит
-        public virtual String[] GetAutoCompleate(DataPackage package)
+        public virtual String[] GetAutoComplete(DataPackage package)
         {
             var result = new List<string>
             {

@@ -24,9 +24,9 @@ namespace Branonia.Framework.Objects.Models.Events
             Rise(control, d);
         }
 
-        public override string[] GetAutoCompleate(DataPackage package)
+        public override string[] GetAutoComplete(DataPackage package)
         {
-            List<string> list = new List<string>(base.GetAutoCompleate(package))
+            List<string> list = new List<string>(base.GetAutoComplete(package))
             {
                 "positionWindow",
                 "positionScene",

@@ -33,7 +33,7 @@ namespace Branonia.Framework.Objects.Models.Resources
 
 		/// <summary>Добавляет ресурсы относящиеся к ресурсу в список</summary>
 		/// <param name="resources">Список ресурсов</param>
-		public virtual void AddResporces(List<Resource> resources)
+		public virtual void AddResources(List<Resource> resources)
 		{
 			resources.Add(this);
 		}

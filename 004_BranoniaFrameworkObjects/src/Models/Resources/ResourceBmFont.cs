@@ -169,7 +169,7 @@ namespace Branonia.Framework.Objects.Models.Resources
         {
             var procAlign = false;
             var procFont = false;
-            var procP = false;
+            var procParagraph = false;
 
             if (string.Equals(node.Name, "br", StringComparison.OrdinalIgnoreCase))
             {
@@ -198,7 +198,7 @@ namespace Branonia.Framework.Objects.Models.Resources
             {
                 e.linestartCharIndex = e.chars.Count;
                 _newlineStack.Push(e.newLine);
-                procP = true;
+                procParagraph = true;
                 e.newLine = true;
                 var attributeAlign = node.Attributes["align"];
                 if (attributeAlign != null)
@@ -276,7 +276,7 @@ namespace Branonia.Framework.Objects.Models.Resources
             }
 
             // A paragraph end drops two line heights, leaving a blank line between paragraphs.
-            if (procP)
+            if (procParagraph)
             {
                 if (e.newLine)
                 {
@@ -300,7 +300,7 @@ namespace Branonia.Framework.Objects.Models.Resources
         /// y grows downward as negative values from 0. The final Bounds.Test makes the result at
         /// least lineWidth wide even for short or empty text.
         /// </summary>
-        public FontString BuildHml(string s, float lineWidth1, float lineHeight1, float spacing1)
+        public FontString BuildHtml(string s, float lineWidth, float lineHeight, float spacing)
         {
             var htmlDoc = new HtmlAgilityPack.HtmlDocument();
             htmlDoc.LoadHtml(s);
@@ -309,9 +309,9 @@ namespace Branonia.Framework.Objects.Models.Resources
             {
                 chars = new List<FontStringChar>(),
                 cursorPosition = new CursorPosition(),
-                lineHeight = lineHeight1,
-                lineWidth = lineWidth1,
-                spacing = spacing1,
+                lineHeight = lineHeight,
+                lineWidth = lineWidth,
+                spacing = spacing,
                 result = new FontString(),
                 
             };

@@ -24,13 +24,13 @@ namespace Branonia.Framework.Objects.Models.Resources
         /// Adds this folder before its descendants, so the list is in pre-order, and re-parents
         /// each child to this folder on the way.
         /// </summary>
-        public override void AddResporces(List<Resource> resources)
+        public override void AddResources(List<Resource> resources)
         {
             resources.Add(this);
             foreach (var res in Resources)
             {
                 res.Parent = this;
-                res.AddResporces(resources);
+                res.AddResources(resources);
             }
         }
 

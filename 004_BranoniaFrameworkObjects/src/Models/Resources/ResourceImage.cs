@@ -90,13 +90,13 @@ namespace Branonia.Framework.Objects.Models.Resources
             var borders = vx/res.SourceWidth;
             var bordery = vy / res.SourceHeight;
             var wx = res.FrameSizeX;
-            if(MathF.Equal(wx,0,1e-08f))wx = res.SourceWidth;
+            if(MathF.Equal(wx,0, MathF.EqualEpsilon))wx = res.SourceWidth;
             var wy = res.FrameSizeY;
-            if (MathF.Equal(wy, 0, 1e-08f))wy = res.SourceHeight;
+            if (MathF.Equal(wy, 0, MathF.EqualEpsilon))wy = res.SourceHeight;
             var uvsx = res.SizeX;
-            if (MathF.Equal(uvsx, 0, 1e-08f)) uvsx = 1f;
+            if (MathF.Equal(uvsx, 0, MathF.EqualEpsilon)) uvsx = 1f;
             var uvsy = res.SizeY;
-            if (MathF.Equal(uvsy, 0, 1e-08f)) uvsy = 1f;
+            if (MathF.Equal(uvsy, 0, MathF.EqualEpsilon)) uvsy = 1f;
             ApplySize(container, res.OffsetX, res.OffsetY, wx, wy);
             ApplyTexture(container, res.PositionX + borders, res.PositionY + borders, uvsx - borders * 2,
                 uvsy - bordery * 2);

@@ -49,7 +49,7 @@ namespace Branonia.Framework.Objects.Models.Scenes
 		[Browsable(false)]
 		public int ScriptsCount //отладка
 		{
-			get { return _execuringMachinesList.Count; }
+			get { return _executingMachinesList.Count; }
 		}
 
 		protected virtual void OnUpdate(UpdateArgs e)
@@ -183,16 +183,16 @@ namespace Branonia.Framework.Objects.Models.Scenes
 		/// While true, scripts run inline during Update; when false, each script pass is queued to
 		/// a background task.
 		/// </summary>
-		private bool _synk = true;
+		private bool _sync = true;
 		private Queue<Action> _backgroundActions = new Queue<Action>();
 		private readonly List<Action> _oneTimeActions = new List<Action>();
 		private readonly List<VisualControl> _controlsList = new List<VisualControl>();
-		private readonly Dictionary<ScriptMachine, ScriptMachineContainer> _execuringMachines = new Dictionary<ScriptMachine, ScriptMachineContainer>();
+		private readonly Dictionary<ScriptMachine, ScriptMachineContainer> _executingMachines = new Dictionary<ScriptMachine, ScriptMachineContainer>();
 		/// <summary>
-		/// Mirrors the values of _execuringMachines in insertion order so scripts step in a stable
+		/// Mirrors the values of _executingMachines in insertion order so scripts step in a stable
 		/// order; both must be changed together.
 		/// </summary>
-		private readonly List<ScriptMachineContainer> _execuringMachinesList = new List<ScriptMachineContainer>();
+		private readonly List<ScriptMachineContainer> _executingMachinesList = new List<ScriptMachineContainer>();
 		
 		public BasicScene()
 		{
@@ -242,8 +242,8 @@ namespace Branonia.Framework.Objects.Models.Scenes
 		/// </summary>
 		public override void Reset()
 		{
-			_execuringMachinesList.Clear();
-			_execuringMachines.Clear();
+			_executingMachinesList.Clear();
+			_executingMachines.Clear();
 			_updateObjects.Clear();
 			base.Reset();
 			foreach (var layer in Layers)
@@ -488,7 +488,7 @@ namespace Branonia.Framework.Objects.Models.Scenes
 			get
 			{
 				// Returns a fresh list, so changing it does not affect which scripts run.
-				return new List<ScriptMachine>(_execuringMachines.Values.Select(m => m.Machine));
+				return new List<ScriptMachine>(_executingMachines.Values.Select(m => m.Machine));
 			}
 		}
 
@@ -517,7 +517,7 @@ namespace Branonia.Framework.Objects.Models.Scenes
 				return ScriptCommandState.Empty;
 			}
 			
-			if (!_execuringMachines.ContainsKey(machine))
+			if (!_executingMachines.ContainsKey(machine))
 			{
 				machine.Reset();
 				var scriptMachineContainer = new ScriptMachineContainer
@@ -529,8 +529,8 @@ namespace Branonia.Framework.Objects.Models.Scenes
 
 				if (machine.DoStep(Package.Script))
 				{
-					_execuringMachines.Add(machine, scriptMachineContainer);
-					_execuringMachinesList.Add(scriptMachineContainer);
+					_executingMachines.Add(machine, scriptMachineContainer);
+					_executingMachinesList.Add(scriptMachineContainer);
 				}
 				else
 				{
@@ -538,15 +538,15 @@ namespace Branonia.Framework.Objects.Models.Scenes
 				}
 			}
 
-			return _execuringMachines[machine].State;
+			return _executingMachines[machine].State;
 		}
 
 		public void RemoveScript(ScriptMachine machine)
 		{
-			if (!_execuringMachines.ContainsKey(machine))
+			if (!_executingMachines.ContainsKey(machine))
 				return;
-			_execuringMachinesList.Remove(_execuringMachines[machine]);
-			_execuringMachines.Remove(machine);
+			_executingMachinesList.Remove(_executingMachines[machine]);
+			_executingMachines.Remove(machine);
 		}
 
 		
@@ -554,7 +554,7 @@ namespace Branonia.Framework.Objects.Models.Scenes
 		{
 			// Iterates a snapshot because a finished script is removed from the list inside the
 			// loop.
-			foreach (var value in _execuringMachinesList.ToArray())
+			foreach (var value in _executingMachinesList.ToArray())
 			{
 				GameScene game = Package.CurrentScene as GameScene;
 				if (game == null)
@@ -638,7 +638,7 @@ namespace Branonia.Framework.Objects.Models.Scenes
 
 		private void DoInvokeScripts()
 		{
-			if (_synk)
+			if (_sync)
 			{
 				InvokeScripts();
 			} else

@@ -15,7 +15,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
         }
 
         [Browsable(true)]
-        public void Play(string soundTrack, float fadetime)
+        public void Play(string soundTrack, float fadeTime)
         {
             var track = ScriptFacade.FindComponent<MusicComponent>(ScriptFacade.Scene, soundTrack);
 
@@ -28,14 +28,14 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
                 return;
             }
             _soundTrack = track.SoundTrack.Id;
-            ScriptFacade.Package.SoundPlayer.Play(track.SoundTrack, fadetime);
+            ScriptFacade.Package.SoundPlayer.Play(track.SoundTrack, fadeTime);
         }
 
         [Browsable(true)]
-        public void Stop(float fadetime)
+        public void Stop(float fadeTime)
         {
             _soundTrack = null;
-            ScriptFacade.Package.SoundPlayer.Stop(fadetime);
+            ScriptFacade.Package.SoundPlayer.Stop(fadeTime);
         }
     }
 }

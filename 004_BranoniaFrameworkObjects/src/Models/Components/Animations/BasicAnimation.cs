@@ -115,7 +115,7 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
         /// <summary>
         /// Удалить фрейм
         /// </summary>
-        public void RemovaFrame(BasicAnimationFrame frame)
+        public void RemoveFrame(BasicAnimationFrame frame)
         {
             Package.RiseEvents<object>(this, frame, Package.Delegate.Others.Remove, Package.Delegate.Others.AddOrRemove);
             Frames.Remove(frame);
@@ -233,7 +233,7 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
             var stepFrom = 0f;
             // Frames 1.0 and 2.0 at time 1.25 give a raw step of 0.25, before the interpolator
             // runs.
-            if (!MathF.Equal(deltaTime, 0f, 0.00000001f)) {
+            if (!MathF.Equal(deltaTime, 0f, MathF.EqualEpsilon)) {
                 stepTo = lastFrame.Interpolator.Interpolate((time - lastFrame.Time) / deltaTime);
                 stepFrom = 1f - stepTo;
             }
@@ -241,7 +241,7 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
                 // When both frames coincide, as with one frame or none, progress comes from
                 // OverrideDuration instead, which is how the frameless AlphaAnimation moves.
                 var duration = OverrideDuration;
-                if (!MathF.Equal(duration, 0f, 0.00000001f)) {
+                if (!MathF.Equal(duration, 0f, MathF.EqualEpsilon)) {
                     stepTo = lastFrame.Interpolator.Interpolate(time / duration);
                     stepFrom = 1f - stepTo;
                 }
@@ -251,16 +251,16 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
             Change();
             // In reverse, the upcoming frame is the one being reached, so its sound and script
             // fire.
-            BasicAnimationFrame evf = Reversed ? nextFrame : lastFrame;
+            BasicAnimationFrame eventFrame = Reversed ? nextFrame : lastFrame;
             // Sounds and scripts fire once per frame change, not on every update tick.
-            if (evf != _lastFrame) {
-                if (evf.Sound != null && playsScriptsAndSounds)
-                    Package.SoundPlayer.PlayEffect(evf.Sound, false);
-                if (evf.CloseIn != null && playsScriptsAndSounds) {
-                    ((EventAnimationFrame) evf.CloseIn).Rise(Source);
+            if (eventFrame != _lastFrame) {
+                if (eventFrame.Sound != null && playsScriptsAndSounds)
+                    Package.SoundPlayer.PlayEffect(eventFrame.Sound, false);
+                if (eventFrame.CloseIn != null && playsScriptsAndSounds) {
+                    ((EventAnimationFrame) eventFrame.CloseIn).Rise(Source);
                 }
             }
-            _lastFrame = evf;
+            _lastFrame = eventFrame;
         }
 
         public abstract
@@ -302,8 +302,8 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
         public override void Update(float time)
         {
             if (!UpdateInvisible) {
-                var vo = Object as VisualObject;
-                if (vo != null && (!vo.IsVisible))
+                var visualObject = Object as VisualObject;
+                if (visualObject != null && (!visualObject.IsVisible))
                     return;
             }
 

@@ -88,11 +88,11 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
             Compile();
         }
 
-        public float IntrpolateValue(float from, float to, float fromK, float toK, float origin)
+        public float InterpolateValue(float from, float to, float fromK, float toK, float origin)
         {
             // Near-equal ends return origin instead of blending, so a channel that does not change
             // keeps the object's own value.
-            return MathF.Equal(from, to, 0.00000001f) ? origin : from*fromK + to*toK;
+            return MathF.Equal(from, to, MathF.EqualEpsilon) ? origin : from*fromK + to*toK;
         }
 
         public override void OnStart()

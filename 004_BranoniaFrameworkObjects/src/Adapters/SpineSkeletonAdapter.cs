@@ -19,7 +19,7 @@ namespace Branonia.Framework.Objects.Adapters
     /// Bridges a loaded Spine skeleton to the engine's Skeleton model: loads atlas and JSON data,
     /// then fills the model with animation components and one sprite per slot.
     /// </summary>
-    public class SpineSkeletonAdater : ISkeletonModelAdapter, ISceneManagerAdapter
+    public class SpineSkeletonAdapter : ISkeletonModelAdapter, ISceneManagerAdapter
     {
         /// <summary>
         /// Not read anywhere in this class; the blend window used by animations is computed per
@@ -55,12 +55,12 @@ namespace Branonia.Framework.Objects.Adapters
         /// A null resource clears skeleton, state data and state, so later Apply calls see a null
         /// Skeleton and return early.
         /// </summary>
-        public void Load(ResourceSkeletonAnimation sceletonResource)
+        public void Load(ResourceSkeletonAnimation skeletonResource)
         {
             // Reset first so a blend never starts from a clip of the previously loaded skeleton.
             LastAnimation = null;
 
-            if (sceletonResource == null)
+            if (skeletonResource == null)
             {
                 Skeleton = null;
                 StateData = null;
@@ -71,11 +71,11 @@ namespace Branonia.Framework.Objects.Adapters
 
             // Reads "<FilesName>.atlas" and "<FilesName>.json" from the ResourceFile folder; the
             // atlas must be built before the JSON reader that resolves regions against it.
-            using (var rdr = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(sceletonResource.ResourceFile, string.Concat(sceletonResource.FilesName, ".atlas")))))
+            using (var reader = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile, string.Concat(skeletonResource.FilesName, ".atlas")))))
             {
-                var atlas = new Atlas(rdr, "", new BranoniaTextureLoader(sceletonResource));
+                var atlas = new Atlas(reader, "", new BranoniaTextureLoader(skeletonResource));
                 var json = new SkeletonJson(atlas);
-                using (var fileStream = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(sceletonResource.ResourceFile,string.Concat(sceletonResource.FilesName,".json")))))
+                using (var fileStream = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile,string.Concat(skeletonResource.FilesName,".json")))))
                 {
                     var data = json.ReadSkeletonData(fileStream);
                     Skeleton = new Skeleton(data);
@@ -154,18 +154,18 @@ namespace Branonia.Framework.Objects.Adapters
     /// </summary>
     class BranoniaTextureLoader : TextureLoader
     {
-        private readonly ResourceSkeletonAnimation _sceletonResource;
+        private readonly ResourceSkeletonAnimation _skeletonResource;
 
-        public BranoniaTextureLoader(ResourceSkeletonAnimation sceletonResource)
+        public BranoniaTextureLoader(ResourceSkeletonAnimation skeletonResource)
         {
-            _sceletonResource = sceletonResource;
+            _skeletonResource = skeletonResource;
         }
 
         public void Load(Spine.AtlasPage page, String path)
         {
 
             var name = Path.GetFileNameWithoutExtension(path);
-            ResourceImage image = _sceletonResource.SubResources.FirstOrDefault(i => i.Name == name) as ResourceImage;
+            ResourceImage image = _skeletonResource.SubResources.FirstOrDefault(i => i.Name == name) as ResourceImage;
             page.rendererObject = image;
             if (image != null)
             {
@@ -187,7 +187,7 @@ namespace Branonia.Framework.Objects.Adapters
     public class SpineSkeletonAnimationAdapter : ISkeletonAnimationAdapter
     {
         private readonly Animation _animation;
-        private readonly SpineSkeletonAdater _skeletonAdater;
+        private readonly SpineSkeletonAdapter _skeletonAdapter;
         private BatchItem[] _batch;
         private ResourceImage[] _textures;
 
@@ -196,15 +196,15 @@ namespace Branonia.Framework.Objects.Adapters
 
         public bool BackToStartPose { get; set; }
 
-        public SpineSkeletonAnimationAdapter(SpineSkeletonAdater skeletonAdater, Animation animation)
+        public SpineSkeletonAnimationAdapter(SpineSkeletonAdapter skeletonAdapter, Animation animation)
         {
-            _skeletonAdater = skeletonAdater;
+            _skeletonAdapter = skeletonAdapter;
             _animation = animation;
         }
 
         public Skeleton Skeleton
         {
-            get { return _skeletonAdater.Skeleton; }
+            get { return _skeletonAdapter.Skeleton; }
         }
 
         public void Start()
@@ -217,9 +217,9 @@ namespace Branonia.Framework.Objects.Adapters
         /// </summary>
         public void Finish()
         {
-            _skeletonAdater.LastAnimation = this;
+            _skeletonAdapter.LastAnimation = this;
 
-            if (MathF.Equal(PrevTime, Duration) && !Circled) _skeletonAdater.LastAnimation = null;
+            if (MathF.Equal(PrevTime, Duration) && !Circled) _skeletonAdapter.LastAnimation = null;
 
             // LastTime takes the last applied time so the next clip can continue this one while
             // blending.
@@ -235,7 +235,7 @@ namespace Branonia.Framework.Objects.Adapters
             // The raw time is kept before clamping; the blend factor below uses it.
             PrevTime = time;
 
-            if (_skeletonAdater.Skeleton == null)
+            if (_skeletonAdapter.Skeleton == null)
                 return;
 
             // Non-looping clips that do not return to start pose are clamped 0.001 inside both
@@ -251,9 +251,9 @@ namespace Branonia.Framework.Objects.Adapters
             // 0.05 s.
             var mixTime = (Duration < 0.125f ? Duration * 0.25f : 0.125f);
 
-            if (_skeletonAdater.LastAnimation != null && PrevTime < mixTime)
+            if (_skeletonAdapter.LastAnimation != null && PrevTime < mixTime)
             {
-                _skeletonAdater.Skeleton.SetToSetupPose();
+                _skeletonAdapter.Skeleton.SetToSetupPose();
 
                 // Rises from 0 to 1 across the window; the previous clip is mixed with weight 1 -
                 // timeFactor, e.g. 0.75 a quarter of the way in.
@@ -261,35 +261,35 @@ namespace Branonia.Framework.Objects.Adapters
 
                 // The previous clip keeps advancing from where it stopped, backwards when it was
                 // reversed.
-                float lastTime = _skeletonAdater.LastAnimation.LastTime +
-                                 (_skeletonAdater.LastAnimation.Reverse ? -time : time);
+                float lastTime = _skeletonAdapter.LastAnimation.LastTime +
+                                 (_skeletonAdapter.LastAnimation.Reverse ? -time : time);
 
                 // Once a non-looping previous clip has run past its end the blend is dropped and
                 // only this clip is applied.
-                if (lastTime > _skeletonAdater.LastAnimation.Duration && !_skeletonAdater.LastAnimation.Circled)
+                if (lastTime > _skeletonAdapter.LastAnimation.Duration && !_skeletonAdapter.LastAnimation.Circled)
                 {
-                    _skeletonAdater.LastAnimation = null;
-                    _animation.Apply(_skeletonAdater.Skeleton, 0, time, true, null);
+                    _skeletonAdapter.LastAnimation = null;
+                    _animation.Apply(_skeletonAdapter.Skeleton, 0, time, true, null);
                 }
                 else
                 {
-                    _animation.Apply(_skeletonAdater.Skeleton, 0, time, true, null);
-                    _skeletonAdater.LastAnimation._animation.Mix(_skeletonAdater.Skeleton, 0, lastTime, true, null,1-timeFactor);
+                    _animation.Apply(_skeletonAdapter.Skeleton, 0, time, true, null);
+                    _skeletonAdapter.LastAnimation._animation.Mix(_skeletonAdapter.Skeleton, 0, lastTime, true, null,1-timeFactor);
                 }
             }
             else
             {
                 // Outside the window the previous clip is forgotten so it cannot blend in again
                 // later.
-                _skeletonAdater.LastAnimation = null;
-                _skeletonAdater.Skeleton.SetToSetupPose();
-                _animation.Apply(_skeletonAdater.Skeleton, 0, time, true, null);
+                _skeletonAdapter.LastAnimation = null;
+                _skeletonAdapter.Skeleton.SetToSetupPose();
+                _animation.Apply(_skeletonAdapter.Skeleton, 0, time, true, null);
             }
 
             // Vertices are built at origin; placement is left to the model.
-            _skeletonAdater.Skeleton.X = 0;
-            _skeletonAdater.Skeleton.Y = 0;
-            _skeletonAdater.Skeleton.UpdateWorldTransform();
+            _skeletonAdapter.Skeleton.X = 0;
+            _skeletonAdapter.Skeleton.Y = 0;
+            _skeletonAdapter.Skeleton.UpdateWorldTransform();
 
             Skeleton skeleton = Skeleton;
             var drawOrder = Skeleton.DrawOrder;
