@@ -106,8 +106,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
             MemoryStream memTo = new MemoryStream(memFrom.ToArray());
 
 
-            BasicObject to = serial.Deserialize(memTo,true) as BasicObject;
-            return to;
+            return serial.Deserialize(memTo,true) as BasicObject;
         }
 
         /// <summary>

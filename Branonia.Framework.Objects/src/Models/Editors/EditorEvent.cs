@@ -36,9 +36,7 @@ namespace Branonia.Framework.Objects.Models.Editors
 			}
 			else if (Edit != null)
 			{
-				object returnValue = Edit (context.Instance, value);
-
-				return returnValue;
+				return Edit (context.Instance, value);
 			}
 
 			return value;

@@ -23,9 +23,7 @@ namespace Branonia.Framework.Objects.Models.Editors
 			if (Edit != null)
 			{
 				// Requires context.PropertyDescriptor to be non-null.
-				object returnValue = Edit (context.Instance, context.PropertyDescriptor.PropertyType, value);
-
-				return returnValue;
+				return Edit (context.Instance, context.PropertyDescriptor.PropertyType, value);
 			}
 
 			return value;

@@ -21,9 +21,7 @@ namespace Branonia.Framework.Objects.Models.Editors
 		{
 			if (Edit != null)
 			{
-				object returnValue = Edit (context.Instance, value);
-
-				return returnValue;
+				return Edit (context.Instance, value);
 			}
 
 			return value;

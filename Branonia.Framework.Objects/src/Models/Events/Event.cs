@@ -106,8 +106,7 @@ namespace Branonia.Framework.Objects.Models.Events
             var o = new System.IO.MemoryStream();
             serializer.Serialize(source, o);
             var resultStream = new System.IO.MemoryStream(o.ToArray());
-            var result = (T)serializer.Deserialize(resultStream, true);
-            return result;
+            return (T)serializer.Deserialize(resultStream, true);
         }
 
         public virtual Event Clone()
@@ -116,9 +115,7 @@ namespace Branonia.Framework.Objects.Models.Events
             var o = new System.IO.MemoryStream();
             serializer.Serialize(this, o);
             var resultStream = new System.IO.MemoryStream(o.ToArray());
-            var result = serializer.Deserialize(resultStream, true) as Event;
-
-            return result;
+            return serializer.Deserialize(resultStream, true) as Event;
         }
 
         #endregion

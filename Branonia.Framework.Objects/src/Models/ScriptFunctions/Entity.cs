@@ -376,8 +376,7 @@ namespace Branonia.Framework.Objects.Models.ScriptFunctions
             var obj2 = ScriptFacade.GetObject(object2Name);
             obj.UpdateCollider();
             obj2.UpdateCollider();
-            bool result = obj.Collider.HasCollision(obj2.Collider);
-            return result;
+            return obj.Collider.HasCollision(obj2.Collider);
         }
     }
 }
