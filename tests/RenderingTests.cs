@@ -37,7 +37,7 @@ namespace Branonia.Tests
 					driver.Clear(0xff204060, 1);
 					driver.Effect = solid;
 					driver.ProjectionTransform = PixelProjection;
-					driver.VerextBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
+					driver.VertexBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
 					driver.Render(RenderPrimitiveType.TriangleList, 0);
 					driver.Finish();
 				});
@@ -51,7 +51,7 @@ namespace Branonia.Tests
 					driver.Clear(0xff204060, 1);
 					driver.ProjectionTransform = PixelProjection;
 					((MonoGameRenderDriver)driver).SetEffect(solid, Matrix.CreateTranslate(32, 0, 0));
-					driver.VerextBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
+					driver.VertexBuffer = factory.CreateVertexBuffer(driver, Quad(0, 0, 32, 64, 0xff0000ff), new ushort[] { 0, 1, 2, 0, 2, 3 }, true);
 					driver.Render(RenderPrimitiveType.TriangleList, 0);
 					driver.Finish();
 				});

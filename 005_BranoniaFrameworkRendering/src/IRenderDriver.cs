@@ -14,7 +14,7 @@ namespace Branonia.Framework.Rendering
 
         IEffect Effect { get; set; }
 
-        IVertexBuffer VerextBuffer { get; set; }
+        IVertexBuffer VertexBuffer { get; set; }
 
         /// <summary>
         /// A count of 0 draws the whole buffer.

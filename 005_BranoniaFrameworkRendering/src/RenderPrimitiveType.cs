@@ -7,7 +7,6 @@ namespace Branonia.Framework.Rendering
     public enum RenderPrimitiveType
     {
         TriangleList,
-        Tringles = TriangleList,
         LineList,
         LineStrip = LineList,
         Lines = LineList,

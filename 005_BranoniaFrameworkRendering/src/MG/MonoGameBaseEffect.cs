@@ -22,7 +22,7 @@ namespace Branonia.Framework.Rendering.MG
                 pass.Apply();
                 switch (primitiveType)
                 {
-                    case RenderPrimitiveType.Tringles:
+                    case RenderPrimitiveType.TriangleList:
                         // A count of zero means draw the whole buffer, e.g. 12 indexes give 4
                         // triangles.
                         driver.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
@@ -68,7 +68,7 @@ namespace Branonia.Framework.Rendering.MG
 
         public virtual uint Color { get; set; }
 
-        public abstract bool MultiPath();
+        public abstract bool MultiPass();
 
         public abstract float HighlightLevel { get; set; }
     }

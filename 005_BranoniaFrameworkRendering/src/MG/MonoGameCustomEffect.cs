@@ -99,7 +99,7 @@ namespace Branonia.Framework.Rendering.MG
             _projection.SetValue(CastMatrix(matrix));
         }
 
-        public override bool MultiPath()
+        public override bool MultiPass()
         {
             return false;
         }
@@ -129,11 +129,11 @@ namespace Branonia.Framework.Rendering.MG
                 {
                     // The low byte is red and the high byte alpha; RGB is premultiplied by alpha,
                     // e.g. 0x80FF0000 gives about (0, 0, 0.5, 0.5).
-                    var alpha = ((float)((value & 0xff000000) >> 24)) / 255f;
+                    var alpha = ((value & 0xff000000) >> 24) / 255f;
                     _color.SetValue(
-                        new Vector4(((float)(value & 0xff)) * alpha / 255f,
-                                    ((float)((value & 0xff00) >> 8)) * alpha / 255f,
-                                    ((float)((value & 0xff0000) >> 16)) * alpha / 255f, alpha));
+                        new Vector4((value & 0xff) * alpha / 255f,
+                                    ((value & 0xff00) >> 8) * alpha / 255f,
+                                    ((value & 0xff0000) >> 16) * alpha / 255f, alpha));
                 }
 
             }

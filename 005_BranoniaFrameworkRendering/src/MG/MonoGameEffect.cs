@@ -44,7 +44,7 @@ namespace Branonia.Framework.Rendering.MG
             _effect.Projection = *(Matrix*)&matrix;
         }
 
-        public override bool MultiPath()
+        public override bool MultiPass()
         {
             return false;
         }

@@ -15,7 +15,7 @@ namespace Branonia.Framework.Rendering.MG
         /// </summary>
         private Mathematics.Matrix _projectionTransform = Mathematics.Matrix.Identity;
         private Mathematics.Matrix _modelViewTransform = Mathematics.Matrix.Identity;
-        private MonoGameVertexBuffer _verextBuffer;
+        private MonoGameVertexBuffer _vertexBuffer;
         private MonoGameBaseEffect _effect;
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Branonia.Framework.Rendering.MG
                 // For single-pass effects the pass is re-applied so the new matrix takes effect
                 // before the next draw.
                 _effect.SetProjectionMatrix(_projectionTransform);
-                if (!_effect.MultiPath())
+                if (!_effect.MultiPass())
                 {
                     // Each re-apply counts as an effect set in the statistics.
                     EffectsSetCount++;
@@ -75,7 +75,7 @@ namespace Branonia.Framework.Rendering.MG
                 if (_effect == null)
                     return;
                 _effect.SetWorldMatrix(_modelViewTransform);
-                if (!_effect.MultiPath())
+                if (!_effect.MultiPass())
                 {
                     EffectsSetCount++;
                     _effect.Set(this);
@@ -86,21 +86,21 @@ namespace Branonia.Framework.Rendering.MG
         /// <summary>
         /// Vertex buffer instance
         /// </summary>
-        public IVertexBuffer VerextBuffer
+        public IVertexBuffer VertexBuffer
         {
-            get => _verextBuffer;
+            get => _vertexBuffer;
             set
             {
                 // Setting the same buffer again skips rebinding it on the device.
-                if (_verextBuffer == value)
+                if (_vertexBuffer == value)
                     return;
 
-                _verextBuffer = value as MonoGameVertexBuffer;
-                if (_verextBuffer == null)
+                _vertexBuffer = value as MonoGameVertexBuffer;
+                if (_vertexBuffer == null)
                     throw new ArgumentException("Argument type must be MonoGameVertexBuffer", nameof(value));
 
 
-                _verextBuffer.Set(this);
+                _vertexBuffer.Set(this);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Branonia.Framework.Rendering.MG
                 // Both current transforms go to the new effect before its pass is applied.
                 _effect.SetWorldMatrix(_modelViewTransform);
                 _effect.SetProjectionMatrix(_projectionTransform);
-                if (!_effect.MultiPath())
+                if (!_effect.MultiPass())
                 {
                     _effect.Set(this);
                     EffectsSetCount++;
@@ -151,7 +151,7 @@ namespace Branonia.Framework.Rendering.MG
             _effect.SetWorldMatrix(_modelViewTransform);
             _effect.SetProjectionMatrix(_projectionTransform);
 
-            if (_effect.MultiPath())
+            if (_effect.MultiPass())
                 return;
 
             _effect.Set(this);
@@ -227,29 +227,29 @@ namespace Branonia.Framework.Rendering.MG
 
             // Multi-pass effects apply and draw their own passes; single-pass effects were applied
             // when set, so a plain draw is enough.
-            if (_effect.MultiPath())
+            if (_effect.MultiPass())
             {
                 EffectsSetCount++;
-                _effect.Render(this, primitiveType, _verextBuffer, count);
+                _effect.Render(this, primitiveType, _vertexBuffer, count);
             }
             else
             {
                 // The pass is applied again, so colour or highlight set since the effect was set
                 // reach this draw.
                 _effect.Set(this);
-                // Assumes a vertex buffer is bound; with none, _verextBuffer is null and this
+                // Assumes a vertex buffer is bound; with none, _vertexBuffer is null and this
                 // throws.
                 switch (primitiveType)
                 {
-                    case RenderPrimitiveType.Tringles:
+                    case RenderPrimitiveType.TriangleList:
                         GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                            0, 0, _verextBuffer.VertexesCount, 0, count == 0 ? _verextBuffer.TrianglesCount : count);
+                            0, 0, _vertexBuffer.VertexesCount, 0, count == 0 ? _vertexBuffer.TrianglesCount : count);
                         break;
 
 
                     case RenderPrimitiveType.LineStrip:
                         GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.LineList,
-                            0, 0, _verextBuffer.VertexesCount, 0, count == 0 ? _verextBuffer.EdgesCount : count);
+                            0, 0, _vertexBuffer.VertexesCount, 0, count == 0 ? _vertexBuffer.EdgesCount : count);
                         break;
                 }
             }
@@ -267,7 +267,7 @@ namespace Branonia.Framework.Rendering.MG
             // starts from a known state.
             GraphicsDevice.Indices = null;
             GraphicsDevice.SetVertexBuffer(null);
-            _verextBuffer = null;
+            _vertexBuffer = null;
             _modelViewTransform = Mathematics.Matrix.Identity;
             _projectionTransform = Mathematics.Matrix.Identity;
             _effect = null;

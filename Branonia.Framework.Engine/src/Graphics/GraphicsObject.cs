@@ -21,7 +21,7 @@ namespace Branonia.Framework.Engine.Graphics
             effect.HighlightLevel = HighlightLevel;
             effect.Color = Color.Value;
             driver.Effect = effect;
-            driver.VerextBuffer = VertexBuffer;
+            driver.VertexBuffer = VertexBuffer;
             driver.Render(PrimitiveType, 0);
             effect.Color = uint.MaxValue;
             effect.HighlightLevel = 0;
@@ -36,7 +36,7 @@ namespace Branonia.Framework.Engine.Graphics
             IEffect effect = Effect ?? manager.Solid;
             effect.HighlightLevel = HighlightLevel;
             driver.Effect = effect;
-            driver.VerextBuffer = VertexBuffer;
+            driver.VertexBuffer = VertexBuffer;
             driver.Render(PrimitiveType, 0);
             effect.HighlightLevel = 0;
         }
