@@ -137,7 +137,7 @@ namespace Branonia.Framework.Resources.MG.Android
             //load pixels
             texture.SetData<uint>(fixedPixels);
             // The ratios give the used part of the padded texture, e.g. 100/128 = 0.78125.
-            return new MonoGameTexture(texture, (float)oldWidth / (float)fixedWidth, (float)oldHeight / (float)fixedHeight);
+            return new MonoGameTexture(texture, (float)oldWidth / fixedWidth, (float)oldHeight / fixedHeight);
           }
         }
         }
@@ -227,7 +227,7 @@ namespace Branonia.Framework.Resources.MG.Android
               
               //load pixels
               texture.SetData<uint>(fixedPixels);
-              return new MonoGameTexture(texture, (float)oldWidth / (float)fixedWidth, (float)oldHeight / (float)fixedHeight);
+              return new MonoGameTexture(texture, (float)oldWidth / fixedWidth, (float)oldHeight / fixedHeight);
             }
           }
         }
