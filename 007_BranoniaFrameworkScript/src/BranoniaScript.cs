@@ -24,7 +24,7 @@ namespace Branonia.Framework.Script
         /// </summary>
         private void JintOnStep(object sender, DebugInformation debugInformation)
         {
-            Log.Instance.Message((object) ("executing js: " + debugInformation.CurrentStatement.Source.Code));
+            Log.Instance.Message("executing js: " + debugInformation.CurrentStatement.Source.Code);
         }
 
         public void SetObject(string name, object value)
