@@ -51,7 +51,7 @@ namespace Branonia.Tests
 		[Fact]
 		public void AverageReportsTheMeanOfTheLastCompletedRun()
 		{
-			var average = new Avarage();
+			var average = new Average();
 			for (var i = 0; i < 11; i++)
 				average.AddValue(10);
 			Assert.Equal(0, average.GetValue());

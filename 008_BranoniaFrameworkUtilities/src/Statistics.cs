@@ -52,9 +52,9 @@ namespace Branonia.Framework.Utilities
 
         public int LayerObjectsUpdating { get; set; }
 
-        public Avarage Ups = new Avarage();
+        public Average Ups = new Average();
 
-        public Avarage UpdateTime = new Avarage();
+        public Average UpdateTime = new Average();
 
         public int ObjectsUpdating { get; set; }
 
@@ -83,12 +83,12 @@ namespace Branonia.Framework.Utilities
 
         public int IndexBuffersConstructed { get; set; }
 
-        public Avarage Fps = new Avarage();
+        public Average Fps = new Average();
 
-        public Avarage Batching = new Avarage();
+        public Average Batching = new Average();
     }
     
-    public class Avarage
+    public class Average
     {
         public int Count;
         public int Value;
@@ -133,7 +133,7 @@ namespace Branonia.Framework.Utilities
         private readonly Stack<int> _time = new Stack<int>();
         public Dictionary<string, int> MethodsInfo = new Dictionary<string, int>();
 
-        private readonly Avarage _renderFrame = new Avarage();
+        private readonly Average _renderFrame = new Average();
         public int RenderFrame
         {
             get { return _renderFrame.GetValue(); }
@@ -151,7 +151,7 @@ namespace Branonia.Framework.Utilities
         }
 
         private readonly Stack<string> _stack = new Stack<string>();
-        private Avarage _updateFrame = new Avarage();
+        private Average _updateFrame = new Average();
 
         public int UpdateFrame
         {
