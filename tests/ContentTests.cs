@@ -188,11 +188,11 @@ namespace Branonia.Tests
 			var importer = ResourcesFacade.Instance.Factory.CreateImporter(Play.Device, Play.Device, Play.Device);
 
 			Assert.Throws<NotSupportedException>(() => importer.Import(Platform.iOS, "content", Play.Expansion));
-			Assert.False(new BranoniaGame.ObbRandomAccesResourceProvider(new Android.Content.Context()).ExistsObb());
+			Assert.False(new BranoniaGame.ObbRandomAccessResourceProvider(new Android.Content.Context()).ExistsObb());
 			new BranoniaGame.AlarmReceiver().OnReceive(new Android.Content.Context(), null);
 			importer.Import("content", Play.Expansion);
 
-			var provider = new BranoniaGame.ObbRandomAccesResourceProvider(new Android.Content.Context());
+			var provider = new BranoniaGame.ObbRandomAccessResourceProvider(new Android.Content.Context());
 			Assert.True(provider.ExistsObb());
 			using (var reader = new StreamReader(provider.OpenResource("raw", "package.pkg")))
 				Assert.Equal("package", reader.ReadToEnd());

@@ -77,7 +77,7 @@ namespace Branonia.Tests
 			if (File.Exists(Expansion))
 				File.Delete(Expansion);
 			ResourcesFacade.Instance.Factory.CreateImporter("", "", "").Import(Platform.Android, folder, Expansion);
-			AndroidResourceBundle.Provider = new BranoniaGame.ObbRandomAccesResourceProvider(AndroidResourceBundle.Context);
+			AndroidResourceBundle.Provider = new BranoniaGame.ObbRandomAccessResourceProvider(AndroidResourceBundle.Context);
 			var player = new BranoniaPlayer(RenderingFacade.Instance.Factory.CreateDriver(new MonoGameNativeWindow(device)), "Content");
 			player.Load();
 			return player;

@@ -81,7 +81,7 @@ namespace BranoniaGame
             AndroidSoundEffectInstance.Context = activity;
             BranoniaContext.Context = activity;
             BranoniaContext.Platform = new PlatformAndroid();
-            Branonia.Framework.Resources.MG.Android.AndroidResourceBundle.Provider = _resourceProvider = new ObbRandomAccesResourceProvider(this);
+            Branonia.Framework.Resources.MG.Android.AndroidResourceBundle.Provider = _resourceProvider = new ObbRandomAccessResourceProvider(this);
             Branonia.Framework.Resources.MG.Android.AndroidResourceBundle.Context = activity;
 
             // The game is kept in a static field, so a new activity instance replaces the previous
@@ -228,7 +228,7 @@ namespace BranoniaGame
     /// count, followed by 256-byte records: 1 length byte, a 239-byte name field, an 8-byte offset
     /// and an 8-byte size.
     /// </summary>
-    class ObbRandomAccesResourceProvider : IResourceProvider
+    class ObbRandomAccessResourceProvider : IResourceProvider
     {
         private Context _context;
 
@@ -238,7 +238,7 @@ namespace BranoniaGame
             public long Size;
         }
 
-        public ObbRandomAccesResourceProvider(Context context)
+        public ObbRandomAccessResourceProvider(Context context)
         {
             _context = context;
         }
@@ -274,7 +274,7 @@ namespace BranoniaGame
         /// Built only on the first call. It reads from the file's current position, so it must run
         /// before any Seek.
         /// </summary>
-        public void CreateEntriasCache(RandomAccessFile file)
+        public void CreateEntriesCache(RandomAccessFile file)
         {
             if (_entriesCache == null)
             {
@@ -334,7 +334,7 @@ namespace BranoniaGame
             var @out = System.IO.Path.Combine(cachePath, path + "." + resourceExt);
 
             var file = GetFile();
-            CreateEntriasCache(file);
+            CreateEntriesCache(file);
 
             EntryInfo entry;
             if (_entriesCache.ContainsKey(archivePath))
@@ -348,27 +348,27 @@ namespace BranoniaGame
             }
 
             file.Seek(entry.Position);
-            using (var ws = System.IO.File.Create(@out))
+            using (var output = System.IO.File.Create(@out))
             {
                 var buffer = new byte[1024 * 1024];
 
-                var remainedSize = entry.Size;
+                var remainingSize = entry.Size;
                 // Copies in chunks of up to 1 MiB. Read can return fewer bytes than asked, so the
                 // loop runs until the full size is counted down.
-                while (remainedSize > 0)
+                while (remainingSize > 0)
                 {
-                    if (buffer.Length >= remainedSize)
+                    if (buffer.Length >= remainingSize)
                     {
-                        var read = file.Read(buffer, 0, (int)remainedSize);
-                        ws.Write(buffer, 0, read);
-                        remainedSize -= read;
+                        var read = file.Read(buffer, 0, (int)remainingSize);
+                        output.Write(buffer, 0, read);
+                        remainingSize -= read;
                         continue;
                     }
                     else
                     {
                         var read = file.Read(buffer, 0, buffer.Length);
-                        ws.Write(buffer, 0, read);
-                        remainedSize -= read;
+                        output.Write(buffer, 0, read);
+                        remainingSize -= read;
                         continue;
                     }
                 }
@@ -397,7 +397,7 @@ namespace BranoniaGame
             var archivePath = path.Replace('\\', '/');
 
             var file = GetFile();
-            CreateEntriasCache(file);
+            CreateEntriesCache(file);
 
             EntryInfo entry;
             if (_entriesCache.ContainsKey(archivePath))
@@ -416,21 +416,21 @@ namespace BranoniaGame
 
             var buffer = new byte[1024 * 1024];
 
-            var remainedSize = entry.Size;
-            while (remainedSize > 0)
+            var remainingSize = entry.Size;
+            while (remainingSize > 0)
             {
-                if (buffer.Length >= remainedSize)
+                if (buffer.Length >= remainingSize)
                 {
-                    var read = file.Read(buffer, 0, (int)remainedSize);
+                    var read = file.Read(buffer, 0, (int)remainingSize);
                     memoryStream.Write(buffer, 0, read);
-                    remainedSize -= read;
+                    remainingSize -= read;
                     continue;
                 }
                 else
                 {
                     var read = file.Read(buffer, 0, buffer.Length);
                     memoryStream.Write(buffer, 0, read);
-                    remainedSize -= read;
+                    remainingSize -= read;
                     continue;
                 }
             }
