@@ -1,5 +1,5 @@
 // Stand-in for the Box2D collision library, which no registry serves: the convex polygon shape
-// and the overlap test that 004's colliders call.
+// and the overlap test that the Objects part's colliders call.
 using System;
 
 namespace Box2D.Common

@@ -1,4 +1,4 @@
-// Stand-in for the old Jint debugger types that 007's BranoniaScript names in its step log
+// Stand-in for the old Jint debugger types that the Script part's BranoniaScript names in its step log
 // handler, which nothing attaches.
 namespace Jint.Debugger
 {
@@ -18,7 +18,7 @@ namespace Jint.Debugger
 	}
 }
 
-// Stand-in for the old Jint program type that 007's BranoniaProgram holds in a field nothing
+// Stand-in for the old Jint program type that the Script part's BranoniaProgram holds in a field nothing
 // reads.
 namespace Jint.Expressions
 {

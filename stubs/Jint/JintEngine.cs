@@ -1,4 +1,4 @@
-// Stand-in for the old Jint "JintEngine" API that 007's BranoniaScript calls, which no registry
+// Stand-in for the old Jint "JintEngine" API that the Script part's BranoniaScript calls, which no registry
 // serves. The work is handed to the Jint 4 package's Engine.
 using System;
 using System.Collections;

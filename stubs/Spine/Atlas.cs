@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's texture atlas, which no registry serves: reads a
-// libGDX-style atlas (pages, then their regions) as 004's SpineSkeletonAdapter hands it over.
+// libGDX-style atlas (pages, then their regions) as the Objects part's SpineSkeletonAdapter hands it over.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's attachments, which no registry serves: only the region
-// attachment, a textured rectangle on a bone, is drawn by 004's SpineSkeletonAdapter.
+// attachment, a textured rectangle on a bone, is drawn by the Objects part's SpineSkeletonAdapter.
 using System;
 
 namespace Spine

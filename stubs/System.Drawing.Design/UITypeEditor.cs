@@ -1,4 +1,4 @@
-// Stand-in for the Windows Forms design-time editor types, which .NET on Linux lacks: what 004's
+// Stand-in for the Windows Forms design-time editor types, which .NET on Linux lacks: what the Objects part's
 // Editor* classes override and name in their [Editor] attributes. No property grid runs here.
 using System.ComponentModel;
 
