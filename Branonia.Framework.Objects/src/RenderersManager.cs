@@ -65,9 +65,9 @@ namespace Branonia.Framework.Objects
                 itemBounds.Test(itemContainer.PickerCanvas.Bounds.Max);
             }
 
-            foreach (var child1 in item.Childs)
+            foreach (var childItem in item.Childs)
             {
-                var childBounds = GetItemBounds(child1, true);
+                var childBounds = GetItemBounds(childItem, true);
                 if (childBounds != null)
                 {
                     itemBounds.Test(childBounds.Min);

@@ -71,7 +71,7 @@ namespace Branonia.Framework.Objects.Models.Entities
 		public Camera ()
 		{
 			// Half of pi radians, which is a 90 degree field of view.
-			Fov = (float)(0.5f * Math.PI);
+			Fov = 0.5f * MathF.PI;
 			// Places the camera at the centre of a 1024 by 768 area, with y growing downward as
 			// negative values.
 			Transform.Position = new Branonia.Framework.Mathematics.Vector (512, -384, -1);

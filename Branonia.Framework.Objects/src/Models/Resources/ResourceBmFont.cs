@@ -111,7 +111,7 @@ namespace Branonia.Framework.Objects.Models.Resources
                     }
                 }
             }
-            foreach (var b1 in chars) result.Chars.Add(b1);
+            foreach (var character in chars) result.Chars.Add(character);
             return result;
         }
 

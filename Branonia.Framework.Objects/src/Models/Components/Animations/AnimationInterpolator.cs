@@ -26,15 +26,14 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
         /// <summary>
         /// Sine ease: 0 gives 0, 0.5 gives 0.5 and 1 gives 1, slow at both ends.
         /// </summary>
-        public Single Interpolate0(Single value) {
+        public Single InterpolateSine(Single value) {
             value -= 0.5f;
-            value *= (float)Math.PI;
+            value *= MathF.PI;
             return (MathF.Sin(value) + 1f) * 0.5f;
         }
 
         public override Single Interpolate(Single value) {
-            value = Interpolate0(value);
-            return value;
+            return InterpolateSine(value);
         }
     }
 }
