@@ -199,7 +199,7 @@ namespace Branonia.Framework.Objects
 
                 // The picker canvas is filled only when not in play mode or when the object
                 // accepts user interaction, so hit testing sees nothing for other objects.
-                if (model.Package.PlayMode == false || model.UserInteractions)
+                if (!model.Package.PlayMode || model.UserInteractions)
                 {
                     objectContainer.Canvas.Name = objectContainer.Model.Name;
                     _context.Canvas = objectContainer.PickerCanvas;

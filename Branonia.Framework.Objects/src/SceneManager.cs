@@ -873,7 +873,7 @@ namespace Branonia.Framework.Objects
 
             var hitControls = new List<VisualControl>();
 
-            foreach (var @control in controls)
+            foreach (var control in controls)
             {
                 if ((control.IsVisible) && (control.IsInteractive))
                 {

@@ -331,7 +331,7 @@ namespace BranoniaGame
             var archivePath = path.Replace('\\', '/') + "." + resourceExt;
 
             var cachePath = _context.ExternalCacheDir.AbsolutePath;
-            var @out = System.IO.Path.Combine(cachePath, path + "." + resourceExt);
+            var cacheFile = System.IO.Path.Combine(cachePath, path + "." + resourceExt);
 
             var file = GetFile();
             CreateEntriesCache(file);
@@ -348,7 +348,7 @@ namespace BranoniaGame
             }
 
             file.Seek(entry.Position);
-            using (var output = System.IO.File.Create(@out))
+            using (var output = System.IO.File.Create(cacheFile))
             {
                 var buffer = new byte[1024 * 1024];
 

@@ -71,11 +71,11 @@ namespace Branonia.Framework.Objects.Adapters
 
             // Reads "<FilesName>.atlas" and "<FilesName>.json" from the ResourceFile folder; the
             // atlas must be built before the JSON reader that resolves regions against it.
-            using (var reader = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile, string.Concat(skeletonResource.FilesName, ".atlas")))))
+            using (var reader = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile, skeletonResource.FilesName + ".atlas"))))
             {
                 var atlas = new Atlas(reader, "", new BranoniaTextureLoader(skeletonResource));
                 var json = new SkeletonJson(atlas);
-                using (var fileStream = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile,string.Concat(skeletonResource.FilesName,".json")))))
+                using (var fileStream = new StreamReader(SceneManager.Content.OpenStream(Path.Combine(skeletonResource.ResourceFile,skeletonResource.FilesName + ".json"))))
                 {
                     var data = json.ReadSkeletonData(fileStream);
                     Skeleton = new Skeleton(data);

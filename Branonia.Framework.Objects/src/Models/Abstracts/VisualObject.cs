@@ -965,7 +965,7 @@ namespace Branonia.Framework.Objects.Models.Abstracts
             if (Parent == null)
                 result = transform.ToMatrix();
             else
-                if (Parent.OptimizeTransform && optimize != false)
+                if (Parent.OptimizeTransform && optimize)
                     result = transform.ToMatrix();
                 else
                     result = transform.ToMatrix() * Parent.GetFullTransform(useAnchors, optimize);

@@ -41,7 +41,7 @@ namespace Branonia.Framework.Serialization
             this.Fields = fields;
 
             // Value types never get an id, so they are never looked up as shared objects.
-            if (isValue == false)
+            if (!isValue)
             {
                 this.Id = properties.FirstOrDefault(p => p.Name == "Id" && p.PropertyType == typeof(string));
                 this.IdField = fields.FirstOrDefault(p => p.Name == "Id" && p.FieldType == typeof(string));

@@ -116,10 +116,10 @@ namespace Branonia.Framework.Objects.Models.Components.Animations
             }
         }
 
-        public override void OnInterpolateFrame(float time, TransformAnimationFrame @from, TransformAnimationFrame to,
+        public override void OnInterpolateFrame(float time, TransformAnimationFrame from, TransformAnimationFrame to,
                                                 float fromK, float toK)
         {
-            if (@from == null) return;
+            if (from == null) return;
             if (to == null) return;
             // The offset moves only while playing or at a fixed time; otherwise the last offset is
             // pushed again.
