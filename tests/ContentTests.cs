@@ -17,7 +17,7 @@ using Color = Microsoft.Xna.Framework.Color;
 namespace Branonia.Tests
 {
 	/// <summary>
-	/// The jobs that read textures, sounds and files from the expansion file, on the sample
+	/// Reading textures, sounds and files from the expansion file, on the sample
 	/// content (blank white art, a silent sound).
 	/// </summary>
 	public class ContentTests
