@@ -119,14 +119,13 @@ namespace Branonia.Framework.Engine.Graphics
             // by the height-to-width ratio; with a 480 by 800 viewport and fovTan 1 this is 0.6.
             float fovTan = 1 / MathF.Tan(Fov / 2);
             float xScale = (fovTan * ViewPortHeight) / ViewPortWidth;
-            float f = fovTan;
 
             float zNear = ZNear;
             float zFar = ZFar;
             // Row-vector projection: depth maps ZNear to 0 and ZFar to 1, and the 1 in the fourth
             // column copies view Z into W for the divide.
             return new Matrix(xScale, 0, 0, 0,
-                              0, f, 0, 0,
+                              0, fovTan, 0, 0,
                               0, 0, zFar/(zFar-zNear), 1.0f, 
                               0, 0, -zNear*zFar/(zFar-zNear), 0);
         }

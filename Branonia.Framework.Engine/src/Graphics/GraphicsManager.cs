@@ -42,13 +42,13 @@ namespace Branonia.Framework.Engine.Graphics
 
         public GraphicsCanvas CreateCanvas(bool useTransform, bool useFirstZ, int renderQueue = MinQueue)
         {
-            var gc = new GraphicsCanvas(this, useTransform, useFirstZ)
+            var canvas = new GraphicsCanvas(this, useTransform, useFirstZ)
                          {
                              RenderQueue = renderQueue
                          };
 
-            _graphicsCanvases.Add(gc);
-            return gc;
+            _graphicsCanvases.Add(canvas);
+            return canvas;
         }
 
         public IEffect Solid;

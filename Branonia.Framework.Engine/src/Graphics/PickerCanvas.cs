@@ -145,10 +145,9 @@ namespace Branonia.Framework.Engine.Graphics
 		/// </summary>
 		public void ChangeTransform(Matrix m)
 		{
-			var newTransform = m;
 			Transform = Transform.Inverse() * m;
 			Apply();
-			Transform = newTransform;
+			Transform = m;
 		}
 
 		/// <summary>

@@ -100,28 +100,28 @@ namespace Branonia.Framework.Objects.Models {
             if (split.Length == 0) {
                 return null;
             }
-            Resource l = Resources;
+            Resource resource = Resources;
             for (int i = 0; i < split.Length - 1; i++) {
                 // The previous segment found no child with that name.
-                if (l == null) {
+                if (resource == null) {
                     return null;
                 }
-                var folder = l as ResourceFolder;
-                var compound = l as ResourceCompound;
+                var folder = resource as ResourceFolder;
+                var compound = resource as ResourceCompound;
 
                 if (folder != null) {
-                    l = folder.Resources.FirstOrDefault(r => r.Name == split[i]);
+                    resource = folder.Resources.FirstOrDefault(r => r.Name == split[i]);
                 }
                 else if (compound != null) {
-                    l = compound.SubResources.FirstOrDefault(r => r.Name == split[i]);
+                    resource = compound.SubResources.FirstOrDefault(r => r.Name == split[i]);
                 }
                 else {
                     // The previous segment named a leaf resource, so the path cannot go deeper.
                     return null;
                 }
             }
-            var finalFolder = l as ResourceFolder;
-            var finalCompound = l as ResourceCompound;
+            var finalFolder = resource as ResourceFolder;
+            var finalCompound = resource as ResourceCompound;
             if (finalFolder != null) {
                 return finalFolder.Resources.FirstOrDefault(r => r.Name == split.Last() && r is T) as T;
             }

@@ -84,21 +84,20 @@ namespace Branonia.Framework.Objects.Models.Resources
         /// </summary>
         public void ApplyFrame(IResourceImageContainer container)
         {
-            var res = this;
             var vx = 0f;
             var vy = 0f;
-            var borders = vx/res.SourceWidth;
-            var bordery = vy / res.SourceHeight;
-            var wx = res.FrameSizeX;
-            if(MathF.Equal(wx,0, MathF.EqualEpsilon))wx = res.SourceWidth;
-            var wy = res.FrameSizeY;
-            if (MathF.Equal(wy, 0, MathF.EqualEpsilon))wy = res.SourceHeight;
-            var uvsx = res.SizeX;
+            var borders = vx/SourceWidth;
+            var bordery = vy / SourceHeight;
+            var wx = FrameSizeX;
+            if(MathF.Equal(wx,0, MathF.EqualEpsilon))wx = SourceWidth;
+            var wy = FrameSizeY;
+            if (MathF.Equal(wy, 0, MathF.EqualEpsilon))wy = SourceHeight;
+            var uvsx = SizeX;
             if (MathF.Equal(uvsx, 0, MathF.EqualEpsilon)) uvsx = 1f;
-            var uvsy = res.SizeY;
+            var uvsy = SizeY;
             if (MathF.Equal(uvsy, 0, MathF.EqualEpsilon)) uvsy = 1f;
-            ApplySize(container, res.OffsetX, res.OffsetY, wx, wy);
-            ApplyTexture(container, res.PositionX + borders, res.PositionY + borders, uvsx - borders * 2,
+            ApplySize(container, OffsetX, OffsetY, wx, wy);
+            ApplyTexture(container, PositionX + borders, PositionY + borders, uvsx - borders * 2,
                 uvsy - bordery * 2);
         }
     }
